@@ -1,0 +1,11 @@
+namespace Zalverex.JalteVio.Common
+{
+    public enum TimerType
+    {
+        /// <summary>
+        /// ServerTimer starts at 1, so a zero TimerType matches no named member.
+        /// </summary>
+        ServerTimer = 1,
+        DispatchTimer
+    }
+}
