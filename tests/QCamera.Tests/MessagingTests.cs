@@ -1,0 +1,64 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Xunit;
+using Zalverex.JalteVio.Core.Messaging;
+
+namespace QCamera.Tests
+{
+    public class MessagingTests
+    {
+        class Receiver
+        {
+            public int Count;
+            public string Last;
+            public readonly ManualResetEventSlim Got = new ManualResetEventSlim();
+            public void On(string s) { Count++; Last = s; Got.Set(); }
+        }
+
+        [Fact]
+        public void SubscriberReceivesSyncAndAsync()
+        {
+            var messenger = new GeneralMessenger();
+            var r = new Receiver();
+            messenger.Subscribe("msg", new Action<string>(r.On));
+            messenger.Publish("msg", "one");
+            Assert.Equal("one", r.Last);
+
+            r.Got.Reset();
+            messenger.PublishAsyn("msg", "two");
+            Assert.True(r.Got.Wait(5000));
+            Assert.Equal("two", r.Last);
+        }
+
+        [Fact]
+        public void OnceOffMessengerDeliversOnce()
+        {
+            var messenger = new OnceOffMessenger();
+            var r = new Receiver();
+            messenger.Subscribe("msg", new Action<string>(r.On));
+            messenger.Publish("msg", "a");
+            messenger.Publish("msg", "b");
+            Assert.Equal(1, r.Count);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static WeakReference SubscribeThrowaway(GeneralMessenger messenger)
+        {
+            var r = new Receiver();
+            messenger.Subscribe("msg", new Action<string>(r.On));
+            return new WeakReference(r);
+        }
+
+        [Fact]
+        public void CollectedSubscriberReceivesNothing()
+        {
+            var messenger = new GeneralMessenger();
+            WeakReference weak = SubscribeThrowaway(messenger);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(weak.IsAlive);
+            messenger.Publish("msg", "late");
+        }
+    }
+}
