@@ -9,7 +9,7 @@ namespace Zalverex.JalteVio.Common
     /// shifts it by OffsetLeft/OffsetTop. Subclasses must assign child before the adorner is
     /// measured.
     /// </summary>
-    public abstract class AdornerBase<TElement> : Adorner, IAdorner<TElement> where TElement : UIElement
+    public abstract partial class AdornerBase<TElement> : Adorner, IAdorner<TElement> where TElement : UIElement
     {
         private double _offsetleft;
         private double _offsetop;

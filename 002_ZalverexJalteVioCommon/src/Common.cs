@@ -14,12 +14,12 @@ namespace Zalverex.JalteVio.Common
     }
 
     /// <summary>
-    /// DESC is declared first, so it is the default value of an unset SortOrder.
+    /// Descending is declared first, so it is the default value of an unset SortOrder.
     /// </summary>
     public enum SortOrder
     {
-        DESC,
-        ASC
+        Descending,
+        Ascending
     }
 
     public interface IDragSource

@@ -6,9 +6,8 @@ using System.Threading;
 namespace Zalverex.JalteVio.Common
 {
     /// <summary>
-    /// Repeating callback timer. ServerTimer raises on thread-pool threads; DispatchTimer raises on
-    /// the dispatcher of the thread that constructed this object. For any other TimerType no timer
-    /// is created, and Start and Close do nothing.
+    /// Callback timer. DispatchTimer raises on the dispatcher of the thread that constructed this
+    /// object; every other TimerType raises on thread-pool threads, repeating except for Once.
     /// </summary>
     public class CommonTimer : IDisposable
     {
@@ -38,7 +37,7 @@ namespace Zalverex.JalteVio.Common
                 _serverTimer = new System.Timers.Timer();
             }
             _serverTimer.Interval = this._interval;
-            // Elapsed repeats because System.Timers.Timer resets automatically by default.
+            _serverTimer.AutoReset = _timeType != TimerType.Once;
             _serverTimer.Elapsed += (object sender, ElapsedEventArgs e) =>
             {
                 if (_executedAction != null)
@@ -70,7 +69,7 @@ namespace Zalverex.JalteVio.Common
             {
                 init_dispatcher_timer();
             }
-            else if (_timeType == TimerType.ServerTimer)
+            else
             {
                 init_server_timer();
             }
@@ -101,7 +100,7 @@ namespace Zalverex.JalteVio.Common
             {
                 close_dispatcher_timer();
             }
-            else if (_timeType == TimerType.ServerTimer)
+            else
             {
                 close_server_timer();
             }
@@ -137,7 +136,7 @@ namespace Zalverex.JalteVio.Common
             {
                 start_dispatcher_timer();
             }
-            else if (_timeType == TimerType.ServerTimer)
+            else
             {
                 start_server_timer();
             }

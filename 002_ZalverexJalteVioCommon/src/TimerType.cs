@@ -6,6 +6,13 @@ namespace Zalverex.JalteVio.Common
         /// ServerTimer starts at 1, so a zero TimerType matches no named member.
         /// </summary>
         ServerTimer = 1,
-        DispatchTimer
+        DispatchTimer,
+        /// <summary>
+        /// Periodic and MultimediaTimer repeat on thread-pool threads like ServerTimer; Once fires a
+        /// single time per Start.
+        /// </summary>
+        Periodic,
+        Once,
+        MultimediaTimer
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using ConvertVideo;
 using MindFusion.Gauges.Wpf;
 using MindFusion.Geometry2D;
 using Zalverex.JalteVio.Common.Configuration;
@@ -13,10 +12,6 @@ using Zalverex.JalteVio.Core.Functional;
 using Zalverex.JalteVio.Common;
 using MindFusion.Diagramming.Wpf.PdfExport;
 using System.Drawing.Imaging;
-using Microsoft.WindowsAPICodePack.Taskbar;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Zalverex.JalteVio.Core.Messaging;
 

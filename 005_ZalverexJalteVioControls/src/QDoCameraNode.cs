@@ -23,7 +23,6 @@ using Windows.Media.Capture;
 using MediaCaptureWPF;
 using Windows.Devices.Enumeration;
 using System.Diagnostics;
-using Windows.Graphics.Effects;
 using System.Drawing.Imaging;
 using Zalverex.JalteVio.Common.Helper;
 using System.Threading.Tasks;

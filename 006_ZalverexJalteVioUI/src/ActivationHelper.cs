@@ -10,6 +10,7 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
+using RSA = OpenSSL.Crypto.RSA;
 namespace Zalverex.JalteVio.UI
 {
     public class LicenseData

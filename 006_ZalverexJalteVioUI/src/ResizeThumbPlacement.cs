@@ -1,6 +1,4 @@
 using Zalverex.JalteVio.Common;
-using Zalverex.JalteVio.Common.Model;
-using Zalverex.JalteVio.UI.Model;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,10 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Zalverex.JalteVio.UI.Model;
-using Zalverex.JalteVio.UI.View;
 using Zalverex.JalteVio.Common;
-using Zalverex.JalteVio.UI.Communication;
 
 namespace Zalverex.JalteVio.UI
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Zalverex.JalteVio.UI.Model;
-using Zalverex.JalteVio.UI.View;
 using Zalverex.JalteVio.Common;
 
 namespace Zalverex.JalteVio.UI

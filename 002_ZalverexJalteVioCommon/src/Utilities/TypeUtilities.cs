@@ -5,9 +5,9 @@ using System.Linq;
 
 namespace Zalverex.JalteVio.Common.Utilities
 {
-	public class TypeUtilities
+	public static class TypeUtilities
 	{
-		public static IEnumerable CreateDynamicallyTypedList(IEnumerable source)
+		public static IEnumerable CreateDynamicallyTypedList(this IEnumerable source)
 		{
 				Type commonBaseClass = GetCommonBaseClass(source);
 				Type listType = typeof(List<>).MakeGenericType(new Type[]

@@ -53,7 +53,7 @@ namespace Zalverex.JalteVio.Common.Utilities
 				}
 			}
 		}
-		public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+		public static T FindVisualChild<T>(this DependencyObject parent) where T : DependencyObject
 		{
 			int childrenCount = VisualTreeHelper.GetChildrenCount(parent);
 			for (int i = 0; i < childrenCount; i++)

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json;
 using Zalverex.QCamera.Main.Helper;
 using Zalverex.QCamera.Main.ViewModel;
