@@ -49,13 +49,13 @@ namespace Zalverex.JalteVio.Controls
         public static extern void CloseDevice();
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
-        public static extern int GetVolume(ref int volume);
+        public static extern int GetVolume(out int volume);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
         public static extern int SetVolume(int volume);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
-        public static extern int GetMute(ref int mute);
+        public static extern int GetMute(out int mute);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
         public static extern int Mute();
@@ -75,10 +75,10 @@ namespace Zalverex.JalteVio.Controls
         /// increments of step.
         /// </summary>
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
-        public static extern int GetMicrophoneBoostRange(ref float min, ref float max, ref float step);
+        public static extern int GetMicrophoneBoostRange(out float min, out float max, out float step);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
-        public static extern int GetMicrophoneBoostLevel(ref float volume);
+        public static extern int GetMicrophoneBoostLevel(out float volume);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
         public static extern int SetMicrophoneBoostLevel(float fLevel);
@@ -91,7 +91,7 @@ namespace Zalverex.JalteVio.Controls
         public static extern int GetMicLoudnessPart([MarshalAs(UnmanagedType.LPStr)]string micLoudness);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
-        public static extern int GetLoudness(ref int enable);
+        public static extern int GetLoudness(out int enable);
 
         [DllImport(SystemVolumeControl, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto)]
         public static extern int SetLoudness(int enable);

@@ -34,7 +34,10 @@ namespace Zalverex.JalteVio.Controls
             QPC20F2=8,
             QD5000=9,
             QPC80H3=10,
-            Other = 11      
+            Other = 11,
+            // No path fragment is known for these two, so GetCameraType never returns them.
+            DC30 = 12,
+            Q100W = 13
         }
 
         /// <summary>
@@ -293,7 +296,7 @@ namespace Zalverex.JalteVio.Controls
             {
                 // The timer is created once, with a 100 ms period, and is reused on later starts.
                 // TCallback therefore reads the button register about ten times per second.
-                timer = new Common.CommonTimer(TCallback, 100, Common.TimerType.MultimediaTimer);
+                timer = new JalteVio.Common.CommonTimer(TCallback, 100, JalteVio.Common.TimerType.MultimediaTimer);
             }
 
             // Without a successful InitCamera the timer is created but left stopped.
@@ -314,7 +317,7 @@ namespace Zalverex.JalteVio.Controls
             }
         }
 
-        private Common.CommonTimer timer;
+        private JalteVio.Common.CommonTimer timer;
 
         int m;
 
@@ -467,7 +470,7 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         public static void LogAllCameraDevice()
         {
-            Common.LogService.Info("DsDevice获取到的系统中存在的设备信息:");
+            JalteVio.Common.LogService.Info("DsDevice获取到的系统中存在的设备信息:");
             foreach (var da in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
             {
                 Zalverex.JalteVio.Common.LogService.Info(da.Name + "-----" + da.DevicePath);
@@ -1473,27 +1476,28 @@ namespace Zalverex.JalteVio.Controls
             ref CopyDataStruct lParam // second message parameter
             );
 
-        /// <summary>
-        /// 发送数据结构
-        /// </summary>
-        private struct CopyDataStruct
-        {
-
-            /// <summary>
-            /// 消息ID
-            /// </summary>
-            public IntPtr dwData;
-
-            /// <summary>
-            /// 消息主体
-            /// </summary>
-            public string lpData;
-
-            /// <summary>
-            /// 消息体的大小
-            /// </summary>
-            public int cbData;
-        }
         #endregion
+    }
+
+    /// <summary>
+    /// 发送数据结构
+    /// </summary>
+    public struct CopyDataStruct
+    {
+
+        /// <summary>
+        /// 消息ID
+        /// </summary>
+        public IntPtr dwData;
+
+        /// <summary>
+        /// 消息主体
+        /// </summary>
+        public string lpData;
+
+        /// <summary>
+        /// 消息体的大小
+        /// </summary>
+        public int cbData;
     }
 }

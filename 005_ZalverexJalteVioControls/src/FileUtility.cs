@@ -59,7 +59,11 @@ namespace Zalverex.JalteVio.Controls
         Image,
         Video,
         Audio,
-        Unknown
+        Unknown,
+        Flash,
+        Attachments,
+        Media,
+        News
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Activities.Presentation.PropertyEditing;
 using MindFusion.Diagramming.Wpf;
+using DisplayOptions = Zalverex.JalteVio.Controls.PageProperty.DisplayOptions;
 
 namespace Zalverex.JalteVio.Controls
 {

@@ -51,11 +51,11 @@ namespace Zalverex.JalteVio.Controls
                 {
                     diagramNodeCollection2.Add(node); 
                 }
-                // Any QDoWebCameraNode under the pointer is stopped, even when its name spares it
+                // Any WebCamNode under the pointer is stopped, even when its name spares it
                 // from removal.
-                if (node is QDoWebCameraNode)
+                if (node is WebCamNode)
                 {
-                    (node as QDoWebCameraNode).Stop(); 
+                    (node as WebCamNode).Stop(); 
                 }
             }
             foreach (DiagramNode node in diagramNodeCollection2)

@@ -14,13 +14,6 @@ using System.Windows.Media.Imaging;
 using MindFusion.Diagramming.Wpf;
 using MindFusion.Diagramming.Wpf.Behaviors;
 using Zalverex.JalteVio.Common;
-using Zalverex.JalteVio.Controls.features.QThermometer;
-using Zalverex.JalteVio.Controls.features.QClock;
-using Zalverex.JalteVio.Controls.features.QCompass;
-using Zalverex.JalteVio.Controls.features.QFunctions;
-using Zalverex.JalteVio.Controls.features.QResourceMonitor;
-using Zalverex.JalteVio.Controls.features.QCarGauges;
-using Zalverex.JalteVio.Controls.features.QEqualizer;
 
 namespace Zalverex.JalteVio.Controls
 {
@@ -1372,7 +1365,7 @@ namespace Zalverex.JalteVio.Controls
                 {
                     this.Selection.Clear();
                 }
-                else if (this.PenType == PenType.Select || this.PenType == PenType.Operator)
+                else if (this.PenType == PenType.Selector || this.PenType == PenType.Operator)
                 {
                     // With overlapping nodes, all are deselected, then the first one in GetNodesAt
                     // order whose pixel under the mouse is not fully transparent is selected.
@@ -1686,7 +1679,7 @@ namespace Zalverex.JalteVio.Controls
 
                             if (exetnsion == "jpg" || exetnsion == "jpeg" || exetnsion == "png" || exetnsion == "gif" || exetnsion == "bmp" || exetnsion == "ico")
                             {
-                                if (rt == ResourceType.Photo)
+                                if (rt == ResourceType.Image)
                                 {
                                     e.Effects = System.Windows.DragDropEffects.Copy;
                                     break;
@@ -1826,7 +1819,7 @@ namespace Zalverex.JalteVio.Controls
             int deep = 12;
             // StrokeThickness is read before the null check on item.
             double border = item.StrokeThickness;
-            if (item != null && this.PenType == PenType.Select)
+            if (item != null && this.PenType == PenType.Selector)
             {
                 if (item.GetType() == typeof(QAudioNode))
                 {
@@ -2009,7 +2002,7 @@ namespace Zalverex.JalteVio.Controls
                     }
                 }
             }
-            else if (this.PenType == PenType.Select)
+            else if (this.PenType == PenType.Selector)
             {
                 if (item == null)
                 {
@@ -2179,7 +2172,7 @@ namespace Zalverex.JalteVio.Controls
             p[5] = new System.Windows.Point(rc.Right, center.Y);
             p[6] = new System.Windows.Point(center.X, rc.Bottom);
             p[7] = new System.Windows.Point(rc.Left, center.Y);
-            if (item != null && this.PenType == PenType.Select)
+            if (item != null && this.PenType == PenType.Selector)
             {
                 if (item.GetType() == typeof(QAudioNode))
                 {
@@ -2267,7 +2260,7 @@ namespace Zalverex.JalteVio.Controls
                     }
                 }
             }
-            else if (this.PenType == PenType.Select)
+            else if (this.PenType == PenType.Selector)
             {
                 if (item == null)
                 {

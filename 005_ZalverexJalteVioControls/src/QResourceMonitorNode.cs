@@ -152,7 +152,7 @@ namespace Zalverex.JalteVio.Controls
             set { base.SetValue(QResourceMonitorNode.ValueProperty, value); }
         }
 
-        public override void Draw(DrawingContext graphics, RenderOptions options)
+        public override void Draw(DrawingContext graphics, MindFusion.Diagramming.Wpf.RenderOptions options)
         {
         }
 

@@ -80,7 +80,7 @@ namespace Zalverex.JalteVio.Controls
 
         #region Draw
 
-        public override void Draw(DrawingContext graphics, RenderOptions options)
+        public override void Draw(DrawingContext graphics, MindFusion.Diagramming.Wpf.RenderOptions options)
         {
         }
         #endregion

@@ -19,7 +19,7 @@ namespace Zalverex.JalteVio.Controls
     [TemplatePart(Name = PART_PlayBorder, Type = typeof(Border))]
     [TemplatePart(Name = PART_DeleteSelf, Type = typeof(Button))]
     [TemplatePart(Name = PART_ProgressSlide, Type = typeof(Slider))]
-    [TemplatePart(Name = PART_ControlPanel, Type = typeof(Border))]
+    [TemplatePart(Name = PART_CtrlPanel, Type = typeof(Border))]
     [TemplatePart(Name = PART_Stop, Type = typeof(Button))]
     [TemplatePart(Name = PART_Play, Type = typeof(Button))]
     [TemplatePart(Name = PART_ProgressSlide, Type = typeof(Slider))]

@@ -38,13 +38,13 @@ namespace Zalverex.JalteVio.Controls
 
             if (element is ResourceNode && element is ResourceNode)
             {
-                if ((element as ResourceNode).RelResourceType == ResourceType.Source)
+                if ((element as ResourceNode).RelResourceType == ResourceType.Image)
                 {
                     QImageNode node = new QImageNode((element as ResourceNode).ResourceFile);
                     double newWidth, newHeight;
                     // SetRect derives the node size from the source's own width and height. The
                     // node's top-left corner lands on the drop point.
-                    Common.Common.SetRect((element as ResourceNode).Source.Width, (element as ResourceNode).Source.Height, out newWidth, out newHeight);
+                    Common.SetRect((element as ResourceNode).Source.Width, (element as ResourceNode).Source.Height, out newWidth, out newHeight);
                     node.SetBounds(new Rect(dropPoint.X, dropPoint.Y, newWidth, newHeight), false, false);
                     node.HandlesStyle = HandlesStyle.SolidHandles;
                     diagram.Nodes.Add(node);
@@ -64,7 +64,7 @@ namespace Zalverex.JalteVio.Controls
                 Image img = element as Image;
                 QImageNode node = new QImageNode(img.Source.ToString().Replace("file:///", "").Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar));
                 double newWidth, newHeight;
-                Common.Common.SetRect(img.Source.Width, img.Source.Height, out newWidth, out newHeight);
+                Common.SetRect(img.Source.Width, img.Source.Height, out newWidth, out newHeight);
                 node.SetBounds(new Rect(dropPoint.X, dropPoint.Y, 100, 100), false, false);
                 node.HandlesStyle = HandlesStyle.SolidHandles;
                 diagram.Nodes.Add(node);
@@ -83,7 +83,7 @@ namespace Zalverex.JalteVio.Controls
             // The dragged element must be an Image with a non-null Source, or img or img.Source is
             // null here.
             Image img = ExtractElement(obj) as Image;
-            Common.Common.SetRect(img.Source.Width, img.Source.Height, out newWidth, out newHeight);
+            Common.SetRect(img.Source.Width, img.Source.Height, out newWidth, out newHeight);
             img.Width = newWidth;
             img.Height = newHeight;
             img.Opacity = 0.5;

@@ -415,7 +415,7 @@ namespace Zalverex.QCamera.Main
 
         private void LoadDocCamera()
         {
-            HardwareDeviceManager hdm = HardwareDeviceManager.GetInstance();
+            CameraDeviceManager hdm = CameraDeviceManager.GetInstance();
             LogService.Info("CameraDeviceManager中默认设备为：" + CameraDeviceManager.currentDocCamaraName);
             CameraDeviceManager.LogAllCameraDevice();
             // The first name in zalverexCamera that exists as a device becomes the document
@@ -426,7 +426,7 @@ namespace Zalverex.QCamera.Main
             }
             foreach (String name in zalverexCamera)
             {
-                if (hdm.IsExistByDeviceName(name))
+                if (CameraDeviceManager.IsExistCameraDevice(name))
                 {
                     CameraDeviceManager.currentDocCamaraName = name;
                     LogService.Info("当前指定展台为" + name);

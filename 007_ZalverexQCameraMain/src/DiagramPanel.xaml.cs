@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Zalverex.JalteVio.Controls;
-using Shape = Zalverex.JalteVio.Controls.Shape;
 using Color = System.Windows.Media.Color;
 
 namespace Zalverex.QCamera.Main

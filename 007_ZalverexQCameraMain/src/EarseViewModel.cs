@@ -8,9 +8,9 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Zalverex.JalteVio.Controls;
 using System.Windows;
-using Zalverex.JalteVio.Common.Language;
 using Zalverex.QCamera.Main.Controls;
 using Zalverex.QCamera.Main.ViewModels;
+using QRelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
 using MindFusion.Diagramming.Wpf;
 
 namespace Zalverex.QCamera.Main
@@ -52,17 +52,13 @@ namespace Zalverex.QCamera.Main
                 {
                     // Camera-type nodes are stopped before they are removed, so a removed node
                     // does not keep its capture running.
-                    if (dn is QDoWebCameraNode)
-                    {
-                        (dn as QDoWebCameraNode).Stop();
-                    }
-                    else if (dn is QDoWebCameraNodeEx)
-                    {
-                        (dn as QDoWebCameraNodeEx).Stop();
-                    }
-                    else if (dn is WebCamNode)
+                    if (dn is WebCamNode)
                     {
                         (dn as WebCamNode).Stop();
+                    }
+                    else if (dn is QDoCameraNode)
+                    {
+                        (dn as QDoCameraNode).Stop();
                     }
                     this.qCanvas.Items.Remove(dn);
                 }
@@ -75,7 +71,7 @@ namespace Zalverex.QCamera.Main
                 (Application.Current.MainWindow as MainWindow).SetSelectorChecked();
                 // The pen is set back to Selection last, after the toolbar state has been reset,
                 // so the canvas does not stay in eraser mode.
-                this.qCanvas.PenType = PenType.Selection;
+                this.qCanvas.PenType = PenType.Selector;
                 
 
             }), () =>
@@ -99,7 +95,7 @@ namespace Zalverex.QCamera.Main
             // and cleared.
             this.ObjEarseCommand = new QRelayCommand(new Action(() =>
             {
-                qCanvas.PenType = PenType.EraserObject;
+                qCanvas.PenType = PenType.ObjectEraser;
                 _earseUserControl.UpdatePixelSilderEnabled(false);
                 _earseUserControl.ClearPixelSilerValue();
             }), () =>

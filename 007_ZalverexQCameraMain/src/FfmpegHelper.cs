@@ -98,7 +98,7 @@ namespace Zalverex.QCamera.Main
         /// 开始录制
         /// </summary>
         /// <param name="bPauseStart">是否继续暂停的录制</param>
-        public static void Start(string audioDeviceName, Rectangle rc, double scaleX, double scaleY, bool bPauseStart)
+        public static void Start(string audioDeviceName, Rectangle rc, double scaleX, double scaleY, bool bPauseStart = false)
         {
             // A fresh start resets the stored settings, the index and the segment list. A resume
             // keeps the list and only advances or reuses the index.
@@ -269,7 +269,7 @@ namespace Zalverex.QCamera.Main
         /// Sends "q", waits up to one second, then force-kills every ffmpeg.exe. If bPause is true,
         /// the segments are kept for a resume; if false, they are joined into the final file.
         /// </summary>
-        public static void Stop(bool bPause)
+        public static void Stop(bool bPause = false)
         {
             if (p != null)
             {

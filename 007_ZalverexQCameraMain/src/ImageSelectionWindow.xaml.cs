@@ -19,6 +19,7 @@ using iTextSharp;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Zalverex.JalteVio.UI;
+using MessageBox = System.Windows.MessageBox;
 using System.Text.RegularExpressions;
 using MindFusion.Diagramming.Wpf.Layout;
 using System.Dynamic;

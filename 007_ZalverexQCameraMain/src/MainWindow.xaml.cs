@@ -18,10 +18,11 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 using Zalverex.JalteVio.Common;
+using Zalverex.JalteVio.Common.Helper;
 using MindFusion.Diagramming.Wpf;
 using Zalverex.JalteVio.Controls;
 using Zalverex.JalteVio.UI;
-using Zalverex.JalteVio.Controls.DeviceInfo;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using Zalverex.QCamera.Main.Controls;
 using Zalverex.QCamera.Main.WindowUI;
 using DirectShowLib;
@@ -92,7 +93,7 @@ namespace Zalverex.QCamera.Main
         private static bool isExistDocCamera;
         public QCanvas diagram;
         public QDoCameraNode doCameraNode;
-        public QDoWebCameraNodeEx webCameraNode;
+        public QDoCameraNode webCameraNode;
         public DsDevice CurrentDevice;
         public Resolution CurrentResolution;
         private System.Drawing.Color initCenterColor;
@@ -932,7 +933,7 @@ namespace Zalverex.QCamera.Main
 
             //取消工具条按下状态
             sendMessageToCanvasButton(null);
-            ControlTitleAndSplit(CaptureImageType.title);
+            ControlTitleAndSplit(CaptureImageType.ShowTitle);
         }
         private void btnTile_Unchecked(object sender, RoutedEventArgs e)
         {
@@ -940,7 +941,7 @@ namespace Zalverex.QCamera.Main
 
             //取消工具条按下状态
             sendMessageToCanvasButton(null);
-            ControlTitleAndSplit(CaptureImageType.none);
+            ControlTitleAndSplit(CaptureImageType.HideTitle);
         }
         private void btnSplit_Checked(object sender, RoutedEventArgs e)
         {
@@ -948,7 +949,7 @@ namespace Zalverex.QCamera.Main
 
             //取消工具条按下状态
             sendMessageToCanvasButton(null);
-            ControlTitleAndSplit(CaptureImageType.split);
+            ControlTitleAndSplit(CaptureImageType.ShowSplit);
         }
         private void btnSplit_Unchecked(object sender, RoutedEventArgs e)
         {
@@ -956,7 +957,7 @@ namespace Zalverex.QCamera.Main
 
             //取消工具条按下状态
             sendMessageToCanvasButton(null);
-            ControlTitleAndSplit(CaptureImageType.all);
+            ControlTitleAndSplit(CaptureImageType.HideSplit);
         }
 
         private void btnCameraControl_Click(object sender, RoutedEventArgs e)
@@ -1026,7 +1027,7 @@ namespace Zalverex.QCamera.Main
         /// <summary>
         /// Camera device manager
         /// </summary>
-        private HardwareDeviceManager deviceMgr = HardwareDeviceManager.GetInstance();
+        private CameraDeviceManager deviceMgr = CameraDeviceManager.GetInstance();
 
         /// <summary>
         /// Camera node display name.
@@ -1200,17 +1201,13 @@ namespace Zalverex.QCamera.Main
                     {
                         (ditem as QVideoNode).StopPlay();
                     }
-                    else if (ditem is QDoWebCameraNode)
-                    {
-                        (ditem as QDoWebCameraNode).Stop();
-                    }
-                    else if (ditem is QDoWebCameraNodeEx)
-                    {
-                        (ditem as QDoWebCameraNodeEx).Stop();
-                    }
                     else if (ditem is WebCamNode)
                     {
                         (ditem as WebCamNode).Stop();
+                    }
+                    else if (ditem is QDoCameraNode)
+                    {
+                        (ditem as QDoCameraNode).Stop();
                     }
                 }
             }
@@ -1236,17 +1233,12 @@ namespace Zalverex.QCamera.Main
                     string strPath = webCameraNode.Device.DevicePath;
                     webCameraNode.UpdateWebcam(strPath);
                 }
-                else if (ditem is QDoWebCameraNodeEx)
-                {
-                    string strPath = webCameraNode.Device.DevicePath;
-                    webCameraNode.UpdateWebcam(strPath);
-                }
             }
         }
 
         void diagram_NodeDoubleClicked(object sender, NodeEventArgs e)
         {
-            if (diagram.PenType == Zalverex.JalteVio.Controls.PenType.Null || diagram.PenType == Zalverex.JalteVio.Controls.PenType.TextLine)
+            if (diagram.PenType == Zalverex.JalteVio.Controls.PenType.Selector || diagram.PenType == Zalverex.JalteVio.Controls.PenType.InsertTextBox)
             {
                 if (e.Node is QRichTextBox)
                 {
@@ -1959,16 +1951,16 @@ namespace Zalverex.QCamera.Main
 
         void stateAdorner_WindowStateChanged(object sender, ControlStateEventArgs args)
         {
-            if (args.WinState == ControlStateEventArgs.WindowState.Exit)
+            if (args.WinState == ControlStateEventArgs.WindowState.ShutDown)
             {
                 ShutdownApplicationBefore();
 
             }
-            else if (args.WinState == ControlStateEventArgs.WindowState.MiniSize)
+            else if (args.WinState == ControlStateEventArgs.WindowState.Minimized)
             {
                 this.WindowState = System.Windows.WindowState.Minimized;
             }
-            else if (args.WinState == ControlStateEventArgs.WindowState.MaxSize)
+            else if (args.WinState == ControlStateEventArgs.WindowState.Maximized)
             {
                 // The MaxSize button restores the window to Normal, not Maximized.
                 this.WindowState = System.Windows.WindowState.Normal;
@@ -2335,7 +2327,7 @@ namespace Zalverex.QCamera.Main
                     }
                     else
                     {
-                        this.webCameraNode = new QDoWebCameraNodeEx()
+                        this.webCameraNode = new QDoCameraNode()
                         {
                             Bounds = new Rect(100, 60, 320, 240)
                         };
@@ -2372,7 +2364,7 @@ namespace Zalverex.QCamera.Main
         {
             // Selecting the mode button also clears the pen, so the canvas returns to selection.
             btnMode.IsChecked = true;
-            this.diagram.PenType = PenType.Null;
+            this.diagram.PenType = PenType.Selector;
         }
 
         public void SetScreenCaptureButtonCheckedState(bool bChecked)
@@ -3157,7 +3149,7 @@ namespace Zalverex.QCamera.Main
             if (sender != null)
             {
                 //直接保存为图片在图层展示
-                if ((sender as ClickedEventArgs).WhichButton == WhichButtonClicked.SimpleCapture)
+                if ((sender as ClickedEventArgs).WhichButton == WhichButtonClicked.Clone)
                 {
                     imageName = String.Format(Environment.GetEnvironmentVariable("TEMP") + "\\{0}{1}" + imageType, ImagePrefix, DateTime.Now.ToString("yyyyMMddhhmmssffff"));
                     isSimpleCapture = true;
@@ -3532,7 +3524,7 @@ namespace Zalverex.QCamera.Main
                     }
                     else
                     {
-                        this.webCameraNode = new QDoWebCameraNodeEx()
+                        this.webCameraNode = new QDoCameraNode()
                         {
                             Bounds = new Rect(100, 60, 320, 240)
                         };

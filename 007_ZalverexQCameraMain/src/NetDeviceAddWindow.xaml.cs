@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using Zalverex.QCamera.Main.Pages.Share;
 
 namespace Zalverex.QCamera.Main
 {

@@ -1,4 +1,3 @@
-using QCameraPlugin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

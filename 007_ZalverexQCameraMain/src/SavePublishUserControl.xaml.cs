@@ -5,7 +5,6 @@ using Google.GData.YouTube;
 using Google.YouTube;
 using Zalverex.JalteVio.Common;
 using Zalverex.JalteVio.UI;
-using Zalverex.JalteVio.UI.Windows;
 using Zalverex.QCamera.Main.Controls;
 using Zalverex.QCamera.Main.UserControls;
 using Zalverex.QCamera.Main.WindowUI;

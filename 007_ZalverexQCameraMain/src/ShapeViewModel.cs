@@ -7,9 +7,9 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Zalverex.JalteVio.Controls;
 using System.Windows;
-using Zalverex.JalteVio.Common.Language;
 using Zalverex.QCamera.Main.Controls;
 using Zalverex.QCamera.Main.ViewModels;
+using QRelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
 
 namespace Zalverex.QCamera.Main
 {
@@ -80,9 +80,9 @@ namespace Zalverex.QCamera.Main
 
                 this.SquareCommand = new QRelayCommand(new Action(() =>
                 {
-                    // The square button maps to PenType.Rectangle and keeps its own saved color
+                    // The square button maps to PenType.Square and keeps its own saved color
                     // and width, separate from the other shapes.
-                    qCanvas.PenType = PenType.Rectangle;
+                    qCanvas.PenType = PenType.Square;
                     _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastSquareColor, SimpleGraphBehavior.LastSquareWidth);
                 }), () =>
                 {
@@ -91,8 +91,8 @@ namespace Zalverex.QCamera.Main
 
                 this.CircleCommand = new QRelayCommand(new Action(() =>
                 {
-                    // The circle button maps to PenType.Ellipse.
-                    qCanvas.PenType = PenType.Ellipse;
+                    // The circle button maps to PenType.Circle.
+                    qCanvas.PenType = PenType.Circle;
                     _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastCircleColor, SimpleGraphBehavior.LastCircleWidth);
                 }), () =>
                 {
@@ -121,7 +121,7 @@ namespace Zalverex.QCamera.Main
 
                 this.FiveStarCommand = new QRelayCommand(new Action(() =>
                 {
-                    qCanvas.PenType = PenType.Star;
+                    qCanvas.PenType = PenType.FivePointedStar;
                     _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastStarColor, SimpleGraphBehavior.LastStarWidth);
                 }), () =>
                 {

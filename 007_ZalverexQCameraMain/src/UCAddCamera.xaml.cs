@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Zalverex.QCamera.Main.UserControls;
-using Zalverex.JalteVio.Controls.DeviceInfo;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using MindFusion.Diagramming.Wpf;
 using System.Linq;
 using System.Windows.Automation.Peers;

@@ -1,5 +1,4 @@
-using Zalverex.JalteVio.Controls.DeviceInfo;
-using Zalverex.JalteVio.UI.Helper;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using System;
 using System.Drawing;
 using System.Globalization;

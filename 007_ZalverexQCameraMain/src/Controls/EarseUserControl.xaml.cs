@@ -50,7 +50,7 @@ namespace Zalverex.QCamera.Main.Controls
         }
         private void pixelSlider_SlideValueChanged(double value)
         {
-            if (qCanvas != null && qCanvas.PenType == PenType.PixelEraser)
+            if (qCanvas != null && qCanvas.PenType == PenType.Eraser)
             {
                 qCanvas.PenWidth = value;
                 if (!_isClearOperator)
@@ -80,7 +80,7 @@ namespace Zalverex.QCamera.Main.Controls
         /// </summary>
         private void qPixelslide_SliderValueChanged(double obj)
         {
-            if (qCanvas != null && qCanvas.PenType == PenType.PixelEraser)
+            if (qCanvas != null && qCanvas.PenType == PenType.Eraser)
             {
                 qCanvas.PenWidth = obj;
                 if (!_isClearOperator)
@@ -96,7 +96,7 @@ namespace Zalverex.QCamera.Main.Controls
         public void ResetEraserButtonState()
         {
             btnPixel.IsChecked = true;
-            qCanvas.PenType = PenType.PixelEraser;
+            qCanvas.PenType = PenType.Eraser;
             UpdatePixelSilderEnabled(true);
             qCanvas.PenWidth = _PreviewPenWidth;
         }

@@ -47,7 +47,7 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 PenBehavior.LastPenWidth = e.CurrentWidth;
             }
-            else if (qCanvas.PenType == PenType.Highlight)
+            else if (qCanvas.PenType == PenType.Highlighter)
             {
                 PenBehavior.LastHighLightWidth = e.CurrentWidth;
             }
@@ -61,7 +61,7 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 PenBehavior.LastPenColor = e.CurrentBrush.Color;
             }
-            else if (qCanvas.PenType == PenType.Highlight)
+            else if (qCanvas.PenType == PenType.Highlighter)
             {
                 PenBehavior.LastHighLightColor = e.CurrentBrush.Color;
             }
@@ -99,13 +99,13 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 color = PenBehavior.LastPenColor;
                 width = PenBehavior.LastPenWidth;
-                ucShapeColor.PenType = BrushPenType.Col_Normal;
+                ucShapeColor.PenType = BrushPenType.Normal;
             }
-            else if (type == PenType.Highlight)
+            else if (type == PenType.Highlighter)
             {
                 color = PenBehavior.LastHighLightColor;
                 width = PenBehavior.LastHighLightWidth;
-                ucShapeColor.PenType = BrushPenType.Col_Highlight;
+                ucShapeColor.PenType = BrushPenType.Hightlight;
             }
             ucShapeColor.SetColorAndWidth(color, width);
         }

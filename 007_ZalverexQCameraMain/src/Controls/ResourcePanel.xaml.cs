@@ -126,7 +126,7 @@ namespace Zalverex.QCamera.Main.Controls
                 // reached by opening their parent.
                 if (Directory.GetParent(fileOrFolder).FullName.Equals(InitMonitorDirectory, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    ResourceNode folderNode = new ResourceNode(fileOrFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Other, false);
+                    ResourceNode folderNode = new ResourceNode(fileOrFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, false);
                     this._itemsource.Add(folderNode);
                     this.resListBox.ScrollIntoView(folderNode);
                 }
@@ -216,26 +216,26 @@ namespace Zalverex.QCamera.Main.Controls
         private ResourceNode GetSpecialResourceTypeNode(String file)        //只需要修改ResourceNode的显示图标
         {
             ResourceType resType = FileUtility.GetResourceType(file);
-            if (resType == ResourceType.NotSupport)
+            if (resType == ResourceType.Unknown)
             {
                 return null;
             }
             switch (resType)
             {
-                case ResourceType.Picture:
-                    return new ResourceNode(file, file, NodeType.Resource, false);
+                case ResourceType.Image:
+                    return new ResourceNode(file, file, NodeType.Element, false);
                 case ResourceType.Audio:
-                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/audio.png", NodeType.Resource, false);
+                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/audio.png", NodeType.Element, false);
                 case ResourceType.Video:
-                case ResourceType.VideoSub:
-                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/video.png", NodeType.Resource, false);
+                case ResourceType.Flash:
+                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/video.png", NodeType.Element, false);
                 default:
                     return null;
             }
         }
         private void AddFolderNodeToItemSource(String newFolder)
         {
-            ResourceNode folderNode = new ResourceNode(newFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Other, false);
+            ResourceNode folderNode = new ResourceNode(newFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, false);
             // The new folder becomes the one shown, the auto-capture target and the current
             // directory in one step. Later captures into it then pass the check in
             // AddNodeToItemSource.
@@ -366,7 +366,7 @@ namespace Zalverex.QCamera.Main.Controls
             if (newDirectory.Equals(InitMonitorDirectory, StringComparison.CurrentCultureIgnoreCase))
             {
                 this.resListBox.ItemsSource = null;
-                ResourceNode rootNode = new ResourceNode(InitMonitorDirectory, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Other, true);
+                ResourceNode rootNode = new ResourceNode(InitMonitorDirectory, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, true);
                 this.resListBox.ItemsSource = rootNode.Children;        
                 AutoCaptureDirectory = InitMonitorDirectory;
                 ResourceCurrentDirectory = InitMonitorDirectory;
@@ -383,7 +383,7 @@ namespace Zalverex.QCamera.Main.Controls
             // The source is cleared before the new one is set, so the ListBox drops the old items
             // even if the two collections compare alike.
             this.resListBox.ItemsSource = null;
-            ResourceNode node = new ResourceNode(newDirectory, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Other, true);
+            ResourceNode node = new ResourceNode(newDirectory, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, true);
             this.resListBox.ItemsSource = node.Children;
             _currentNode = node;
             ResourceCurrentDirectory = newDirectory;
@@ -590,13 +590,13 @@ namespace Zalverex.QCamera.Main.Controls
             }
             this.menuOpen.Visibility = Visibility.Visible;
             ResourceNode node = this.resListBox.SelectedItem as ResourceNode;
-            // Folders have NodeType.Other. Insert, Copy and Publish apply only to files, and Copy
+            // Folders have NodeType.Folder. Insert, Copy and Publish apply only to files, and Copy
             // only to pictures.
-            if (node.RelNodeType == NodeType.Resource)//resource has no folder
+            if (node.RelNodeType == NodeType.Element)//resource has no folder
             {
                 this.menuInsert.Visibility = Visibility.Visible;
                 this.menuSendto.Visibility = Visibility.Visible;
-                if (node.RelResourceType == ResourceType.Picture)//reosurce is pic
+                if (node.RelResourceType == ResourceType.Image)//reosurce is pic
                 {
                     this.menuCopy.Visibility = Visibility.Visible;
                 }
@@ -649,7 +649,7 @@ namespace Zalverex.QCamera.Main.Controls
                 {
                     try
                     {
-                        ResourceNode node = new ResourceNode(folder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Other, false);
+                        ResourceNode node = new ResourceNode(folder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, false);
                         nodeCollection.Add(node);
                     }
                     catch
@@ -737,7 +737,7 @@ namespace Zalverex.QCamera.Main.Controls
         {
             // Only Picture, Audio and Video add a canvas node. Other types, VideoSub included, add
             // nothing. Diagram must be set before this is called.
-            if (node.RelResourceType == ResourceType.Picture)
+            if (node.RelResourceType == ResourceType.Image)
             {
                 QImageNode imgNode = new QImageNode(node.ResourceFile);
                 this.Diagram.Nodes.Add(imgNode);
@@ -786,7 +786,7 @@ namespace Zalverex.QCamera.Main.Controls
             ResourceNode node=this.resListBox.SelectedItems[0] as ResourceNode;
             // The opened folder is remembered so that going up a level can scroll back to it.
             _selNode = node;
-            if (node.RelNodeType==NodeType.Resource)
+            if (node.RelNodeType==NodeType.Element)
             {
                 //可以往主画布上插资源文档，则添加
                 try
@@ -799,7 +799,7 @@ namespace Zalverex.QCamera.Main.Controls
                 }
             }
 
-            else if(node.RelNodeType==NodeType.Other )
+            else if(node.RelNodeType==NodeType.Folder )
             {
                 SwitchDirectory(node.ResourceFile);
                 // After the folder is changed the view starts at the first item, not at the old
@@ -822,7 +822,7 @@ namespace Zalverex.QCamera.Main.Controls
                 return;
             }
             ResourceNode node = e.OriginalSource as ResourceNode;
-            if (node.RelNodeType == NodeType.Other)
+            if (node.RelNodeType == NodeType.Folder)
             {
                 SwitchDirectory(node.ResourceFile);
                 if (resListBox.Items.Count > 0)

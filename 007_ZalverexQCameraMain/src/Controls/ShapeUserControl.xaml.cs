@@ -88,7 +88,7 @@ namespace Zalverex.QCamera.Main.Controls
                             result = PenType.Line;
                             break;
                         case "btnSquare":
-                            result = PenType.Rect;
+                            result = PenType.Square;
                             break;
                         case "btnCircle":
                             result = PenType.Circle;
@@ -103,7 +103,7 @@ namespace Zalverex.QCamera.Main.Controls
                             result = PenType.Hexagon;
                             break;
                         case "btnFivePointedStar":
-                            result = PenType.Star;
+                            result = PenType.FivePointedStar;
                             break;
                         default:
                             break;
@@ -147,11 +147,11 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 SimpleGraphBehavior.LastTriangleWidth = width;
             }
-            else if (curPenType == PenType.Rect)
+            else if (curPenType == PenType.Square)
             {
                 SimpleGraphBehavior.LastSquareWidth = width;
             }
-            else if (curPenType == PenType.Star)
+            else if (curPenType == PenType.FivePointedStar)
             {
                 SimpleGraphBehavior.LastStarWidth = width;
             }
@@ -189,11 +189,11 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 SimpleGraphBehavior.LastTriangleColor = color;
             }
-            else if (curPenType == PenType.Rect)
+            else if (curPenType == PenType.Square)
             {
                 SimpleGraphBehavior.LastSquareColor = color;
             }
-            else if (curPenType == PenType.Star)
+            else if (curPenType == PenType.FivePointedStar)
             {
                 SimpleGraphBehavior.LastStarColor = color;
             }

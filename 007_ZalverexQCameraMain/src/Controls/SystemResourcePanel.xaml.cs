@@ -85,7 +85,7 @@ namespace Zalverex.QCamera.Main.Controls
                 // Double-click only acts on the first selected item; a resource is inserted and a
                 // folder is opened.
                 ResourceNode resourceNode = resListBox.SelectedItems[0] as ResourceNode;
-                if (resourceNode.RelNodeType == NodeType.ResourceNode)
+                if (resourceNode.RelNodeType == NodeType.Element)
                 {                 
                     try
                     {
@@ -96,7 +96,7 @@ namespace Zalverex.QCamera.Main.Controls
                         throw;
                     }
                 }
-                else if (resourceNode.RelNodeType == NodeType.FolderNode)
+                else if (resourceNode.RelNodeType == NodeType.Folder)
                 {
                     this.SwitchDirectory(resourceNode.ResourceFile);
                     if (resListBox.Items.Count > 0)
@@ -117,7 +117,7 @@ namespace Zalverex.QCamera.Main.Controls
             }
 
             ResourceNode resourceNode = e.OriginalSource as ResourceNode;
-            if (resourceNode.RelNodeType == NodeType.FolderNode)
+            if (resourceNode.RelNodeType == NodeType.Folder)
             {
                 // Both branches currently do the same thing, so the AutoCapturing value does not
                 // change the result.
@@ -175,7 +175,7 @@ namespace Zalverex.QCamera.Main.Controls
                     try
                     {
                         ResourceNode resNode = new ResourceNode(dir, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", 
-                            NodeType.FolderNode, false);
+                            NodeType.Folder, false);
                         _itemsource.Add(resNode);
                     }
                     catch
@@ -197,19 +197,19 @@ namespace Zalverex.QCamera.Main.Controls
         private ResourceNode GetSpecialResourceTypeNode(string file)
         {
             ResourceType resType = FileUtility.GetResourceType(file);
-            if (ResourceType.Unknow == resType)
+            if (ResourceType.Unknown == resType)
             {
                 return null;
             }
             switch (resType)
             {
                 case ResourceType.Image:
-                    return new ResourceNode(file, file, NodeType.ResourceNode, false);
+                    return new ResourceNode(file, file, NodeType.Element, false);
                 case ResourceType.Audio:
-                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/audio.png", NodeType.ResourceNode, false);
+                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/audio.png", NodeType.Element, false);
                 case ResourceType.Video:
                 case ResourceType.Flash:
-                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/video.png", NodeType.ResourceNode, false);
+                    return new ResourceNode(file, "/Main;component/Resources/Images/ResImage/video.png", NodeType.Element, false);
                 default:
                     return null;
             }
@@ -233,7 +233,7 @@ namespace Zalverex.QCamera.Main.Controls
                 // the old children.
                 resListBox.ItemsSource = null;
                 ResourceNode resNode = new ResourceNode(InitResourceDirectory, "/Main;component/Resources/Images/ResImage/ResourceFolder.png",
-                            NodeType.FolderNode, true);
+                            NodeType.Folder, true);
                 resListBox.ItemsSource = resNode.Children;
                 ResourceCurrentDirectory = InitResourceDirectory;
                 this.btnCurrentFolder.IsEnabled = false;
@@ -245,7 +245,7 @@ namespace Zalverex.QCamera.Main.Controls
                 this.btnCurrentFolder.Visibility = Visibility.Visible;
                 resListBox.ItemsSource = null;
                 ResourceNode resNode = new ResourceNode(newDirectory,"/Main;component/Resources/Images/ResImage/ResourceFolder.png",
-                           NodeType.FolderNode, true);
+                           NodeType.Folder, true);
                 resListBox.ItemsSource = resNode.Children;
                 ResourceCurrentDirectory = newDirectory;
             }  
@@ -397,7 +397,7 @@ namespace Zalverex.QCamera.Main.Controls
             else
             {
                 ResourceNode resourceNode = resListBox.SelectedItem as ResourceNode;
-                if (resourceNode.RelNodeType == NodeType.ResourceNode)
+                if (resourceNode.RelNodeType == NodeType.Element)
                 {
                     menuInsert.Visibility = Visibility.Visible;
                 }

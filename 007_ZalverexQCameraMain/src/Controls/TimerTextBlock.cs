@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Zalverex.JalteVio.UI;
 
 namespace Zalverex.QCamera.Main.Controls
 {

@@ -261,9 +261,9 @@ namespace Zalverex.QCamera.Main.Controls
                     {
                         // When the popup closes on a UCScreenAndRecord, the button's checked state
                         // follows that control's group state instead of staying as it was.
-                        if (_contentBorderBorder.Child is UserControls.UCScreenAndRecord)
+                        if (_contentBorderBorder.Child is UCScreenAndRecord)
                         {
-                            bool bChecked = (_contentBorderBorder.Child as UserControls.UCScreenAndRecord).GroupChecked;
+                            bool bChecked = (_contentBorderBorder.Child as UCScreenAndRecord).GroupChecked;
                             this.IsChecked = bChecked;
                         }
                     }

@@ -6,7 +6,7 @@ using System.Windows.Controls.Primitives;
 using DirectShowLib;
 using Zalverex.JalteVio.Common;
 using Zalverex.JalteVio.Controls;
-using Zalverex.JalteVio.Controls.DeviceInfo;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 
 
 namespace Zalverex.QCamera.Main.Controls

@@ -1,8 +1,7 @@
 using DirectShowLib;
 using Zalverex.JalteVio.Common;
 using Zalverex.JalteVio.Controls;
-using Zalverex.JalteVio.Controls.DeviceInfo;
-using Zalverex.JalteVio.UI.Helper;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -79,7 +79,7 @@ namespace Zalverex.QCamera.Main.Controls
 
         private void pixelSlider_SlideValueChanged(double obj)
         {
-            if (qCanvas != null && qCanvas.PenType == PenType.EraserWidth)
+            if (qCanvas != null && qCanvas.PenType == PenType.Eraser)
             {
                 qCanvas.PenWidth = obj;
 
@@ -123,7 +123,7 @@ namespace Zalverex.QCamera.Main.Controls
         /// </summary>
         private void qPixelslide_SliderValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (qCanvas != null && qCanvas.PenType == PenType.EraserWidth)
+            if (qCanvas != null && qCanvas.PenType == PenType.Eraser)
             {
                 qCanvas.PenWidth = e.NewValue;
 
@@ -142,7 +142,7 @@ namespace Zalverex.QCamera.Main.Controls
         public void ResetEraserButtonState()
         {
             btnPixel.IsChecked = true;
-            qCanvas.PenType = PenType.EraserWidth;
+            qCanvas.PenType = PenType.Eraser;
             UpdatePixelSilderEnabled(true);
 
             qCanvas.PenWidth = _PreviewPenWidth;

@@ -1,6 +1,5 @@
 using Zalverex.JalteVio.Common;
-using Zalverex.JalteVio.Controls.DeviceInfo;
-using Zalverex.JalteVio.UI.Helper;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using System;
 using System.Windows;
 using System.Windows.Controls;

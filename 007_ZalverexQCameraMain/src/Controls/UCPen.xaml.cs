@@ -91,7 +91,7 @@ namespace Zalverex.QCamera.Main.Controls
             }
             else if (btnHLPen.IsChecked == true)
             {
-                curType = PenType.HLPen;
+                curType = PenType.Highlighter;
                 ucShapeColor.SetColorAndWidth(PenBehavior.LastHighLightColor, PenBehavior.LastHighLightWidth);
             }
             return curType;
@@ -115,7 +115,7 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 PenBehavior.LastPenWidth = width;
             }
-            else if (curPenType == PenType.HLPen)
+            else if (curPenType == PenType.Highlighter)
             {
                 PenBehavior.LastHighLightWidth = width;
             }
@@ -127,7 +127,7 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 PenBehavior.LastPenColor = color;
             }
-            else if (curPenType == PenType.HLPen)
+            else if (curPenType == PenType.Highlighter)
             {
                 PenBehavior.LastHighLightColor = color;
             }

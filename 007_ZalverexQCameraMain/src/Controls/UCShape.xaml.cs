@@ -126,7 +126,7 @@ namespace Zalverex.QCamera.Main.Controls
                             ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastCircleColor, SimpleGraphBehavior.LastCircleWidth);
                             break;
                         case "btnTriangle":
-                            diagramType = PenType.Triange;
+                            diagramType = PenType.Triangle;
                             ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastTriangleColor, SimpleGraphBehavior.LastTriangleWidth);
                             break;
                         case "btnPentagon":
@@ -178,7 +178,7 @@ namespace Zalverex.QCamera.Main.Controls
         /// </summary>
         public void ChangeNodeBehaviorWidth(PenType curPenType, double width)
         {
-            if (curPenType == PenType.Triange)
+            if (curPenType == PenType.Triangle)
             {
                 SimpleGraphBehavior.LastTriangleWidth = width;
             }
@@ -214,7 +214,7 @@ namespace Zalverex.QCamera.Main.Controls
         /// </summary>
         public void ChangeNodeBehaviorColor(PenType curPenType, System.Windows.Media.Color color)
         {
-            if (curPenType == PenType.Triange)
+            if (curPenType == PenType.Triangle)
             {
                 SimpleGraphBehavior.LastTriangleColor = color;
             }

@@ -40,22 +40,22 @@ namespace Zalverex.QCamera.Main.Controls
         /// </summary>
         private void btnTile_Checked(object sender, RoutedEventArgs e)
         {
-            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.Title);
+            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.ShowTitle);
         }
 
         private void btnTile_Unchecked(object sender, RoutedEventArgs e)
         {
-            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.Normal);
+            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.HideTitle);
         }
 
         private void btnSplit_Checked(object sender, RoutedEventArgs e)
         {
-            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.Split);
+            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.ShowSplit);
         }
 
         private void btnSplit_Unchecked(object sender, RoutedEventArgs e)
         {
-            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.CloseSplit);
+            (Application.Current.MainWindow as MainWindow).ControlTitleAndSplit(CaptureImageType.HideSplit);
         }
 
         /// <summary>

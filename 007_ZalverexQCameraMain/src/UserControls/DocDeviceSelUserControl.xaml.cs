@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Zalverex.JalteVio.Controls.DeviceInfo;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 using Zalverex.JalteVio.Controls;
 
 namespace Zalverex.QCamera.Main.UserControls

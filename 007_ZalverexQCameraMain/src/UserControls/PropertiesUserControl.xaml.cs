@@ -7,7 +7,7 @@ using Zalverex.JalteVio.UI;
 using Zalverex.JalteVio.Controls;
 
 using DirectShowLib;
-using Zalverex.JalteVio.Controls.DeviceInfo;
+using static Zalverex.JalteVio.Controls.DeviceInfo;
 
 namespace Zalverex.QCamera.Main.UserControls
 {

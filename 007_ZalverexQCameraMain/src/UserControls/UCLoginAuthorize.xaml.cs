@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 
 using Zalverex.JalteVio.UI;
+using MessageBox = System.Windows.MessageBox;
 using Zalverex.JalteVio.Common;
 
 using Google.GData.Client;

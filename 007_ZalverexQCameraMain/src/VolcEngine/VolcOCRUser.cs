@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -16,7 +17,7 @@ namespace VolcEngine
     /// </summary>
     public class VolcOCRUser
     {
-        public static string OCR_URL = "https://visual.volcengineapi.com";
+        public static string OCR_URL = ConfigurationManager.AppSettings["VolcOCR_Url"] ?? "https://visual.volcengineapi.com";
 
         // 开通服务后可跳转控制台信任和秘钥页面获取AK。SK，如果没有账号，邀请链接 https://console.volcengine.com/iam/identitymanage
         public static string AK = ""; 
@@ -113,8 +114,8 @@ namespace VolcEngine
         {
             string region = "cn-beijing";
             string service = "cv";
-            string schema = "https";
-            string host = "visual.volcengineapi.com";
+            string schema = new Uri(OCR_URL).Scheme;
+            string host = new Uri(OCR_URL).Authority;
             string path = "/";
             string action = "OCRNormal";
             string version = "2020-08-26";

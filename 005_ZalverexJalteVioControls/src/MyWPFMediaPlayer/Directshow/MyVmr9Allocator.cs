@@ -1,0 +1,35 @@
+using System;
+using DirectShowLib;
+
+namespace MyWPFMediaPlayer.Directshow
+{
+    public delegate void SurfaceReadyHandler(ref IntPtr pSurface);
+
+    /// <summary>
+    /// Custom VMR9 surface allocator of DirectShowCameraMgr: the renderer is advised of it, and it
+    /// reports each ready Direct3D surface (OnSurfaceReady) and each new frame (NewAllocatorFrame).
+    /// Creating the Direct3D 9 surfaces needs a Direct3D 9 binding that this build does not have,
+    /// so no surface is offered and the events stay silent.
+    /// </summary>
+    public class MyVmr9Allocator : IVMRSurfaceAllocator9, IDisposable
+    {
+        private IVMRSurfaceAllocatorNotify9 notify;
+
+        public event SurfaceReadyHandler OnSurfaceReady;
+
+        public event Action NewAllocatorFrame;
+
+        public int AdviseNotify(IVMRSurfaceAllocatorNotify9 lpIVMRSurfAllocNotify)
+        {
+            notify = lpIVMRSurfAllocNotify;
+            return 0;
+        }
+
+        public void Dispose()
+        {
+            notify = null;
+            OnSurfaceReady = null;
+            NewAllocatorFrame = null;
+        }
+    }
+}
