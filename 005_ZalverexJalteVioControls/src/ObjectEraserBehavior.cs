@@ -51,11 +51,11 @@ namespace Zalverex.JalteVio.Controls
                 {
                     diagramNodeCollection2.Add(node); 
                 }
-                // Any WebCamNode under the pointer is stopped, even when its name spares it
+                // Any QDoWebCameraNode under the pointer is stopped, even when its name spares it
                 // from removal.
-                if (node is WebCamNode)
+                if (node is QDoWebCameraNode)
                 {
-                    (node as WebCamNode).Stop(); 
+                    (node as QDoWebCameraNode).Stop(); 
                 }
             }
             foreach (DiagramNode node in diagramNodeCollection2)

@@ -52,13 +52,17 @@ namespace Zalverex.QCamera.Main
                 {
                     // Camera-type nodes are stopped before they are removed, so a removed node
                     // does not keep its capture running.
-                    if (dn is WebCamNode)
+                    if (dn is QDoWebCameraNode)
+                    {
+                        (dn as QDoWebCameraNode).Stop();
+                    }
+                    else if (dn is QDoWebCameraNodeEx)
+                    {
+                        (dn as QDoWebCameraNodeEx).Stop();
+                    }
+                    else if (dn is WebCamNode)
                     {
                         (dn as WebCamNode).Stop();
-                    }
-                    else if (dn is QDoCameraNode)
-                    {
-                        (dn as QDoCameraNode).Stop();
                     }
                     this.qCanvas.Items.Remove(dn);
                 }

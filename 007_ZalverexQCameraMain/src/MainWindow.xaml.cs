@@ -93,7 +93,7 @@ namespace Zalverex.QCamera.Main
         private static bool isExistDocCamera;
         public QCanvas diagram;
         public QDoCameraNode doCameraNode;
-        public QDoCameraNode webCameraNode;
+        public QDoWebCameraNodeEx webCameraNode;
         public DsDevice CurrentDevice;
         public Resolution CurrentResolution;
         private System.Drawing.Color initCenterColor;
@@ -1201,13 +1201,17 @@ namespace Zalverex.QCamera.Main
                     {
                         (ditem as QVideoNode).StopPlay();
                     }
+                    else if (ditem is QDoWebCameraNode)
+                    {
+                        (ditem as QDoWebCameraNode).Stop();
+                    }
+                    else if (ditem is QDoWebCameraNodeEx)
+                    {
+                        (ditem as QDoWebCameraNodeEx).Stop();
+                    }
                     else if (ditem is WebCamNode)
                     {
                         (ditem as WebCamNode).Stop();
-                    }
-                    else if (ditem is QDoCameraNode)
-                    {
-                        (ditem as QDoCameraNode).Stop();
                     }
                 }
             }
@@ -1230,6 +1234,11 @@ namespace Zalverex.QCamera.Main
                 {
                     // Redo restarts the web camera stored in webCameraNode, not the item being
                     // redone.
+                    string strPath = webCameraNode.Device.DevicePath;
+                    webCameraNode.UpdateWebcam(strPath);
+                }
+                else if (ditem is QDoWebCameraNodeEx)
+                {
                     string strPath = webCameraNode.Device.DevicePath;
                     webCameraNode.UpdateWebcam(strPath);
                 }
@@ -2327,7 +2336,7 @@ namespace Zalverex.QCamera.Main
                     }
                     else
                     {
-                        this.webCameraNode = new QDoCameraNode()
+                        this.webCameraNode = new QDoWebCameraNodeEx()
                         {
                             Bounds = new Rect(100, 60, 320, 240)
                         };
@@ -3524,7 +3533,7 @@ namespace Zalverex.QCamera.Main
                     }
                     else
                     {
-                        this.webCameraNode = new QDoCameraNode()
+                        this.webCameraNode = new QDoWebCameraNodeEx()
                         {
                             Bounds = new Rect(100, 60, 320, 240)
                         };
