@@ -1,5 +1,6 @@
+using System.Linq;
 using System.Windows;
-using System.Windows.Media;
+using Zalverex.JalteVio.Common.Utilities;
 
 namespace Zalverex.JalteVio.Common
 {
@@ -11,17 +12,7 @@ namespace Zalverex.JalteVio.Common
         /// </summary>
         public static T FindFirstVisualChild<T>(this DependencyObject parent, string name) where T : DependencyObject
         {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
-                FrameworkElement element = child as FrameworkElement;
-                if (child is T && element != null && element.Name == name)
-                    return (T)child;
-                T descendant = FindFirstVisualChild<T>(child, name);
-                if (descendant != null)
-                    return descendant;
-            }
-            return null;
+            return parent.GetVisualDescendents<T>().FirstOrDefault(child => child is FrameworkElement element && element.Name == name);
         }
     }
 }

@@ -2,11 +2,12 @@ namespace Zalverex.JalteVio.Controls
 {
     /// <summary>
     /// Drawing tool of a QCanvas. Setting QCanvas.PenType swaps the canvas behaviour, node type
-    /// and cursor. Selector is 0, the value a new canvas starts with.
+    /// and cursor. Selector is 0, the value a new canvas starts with; Select is its other name.
     /// </summary>
     public enum PenType
     {
         Selector,
+        Select = Selector,
         Operator,
         Roaming,
         Pen,

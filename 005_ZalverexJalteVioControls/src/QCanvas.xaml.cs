@@ -1365,7 +1365,7 @@ namespace Zalverex.JalteVio.Controls
                 {
                     this.Selection.Clear();
                 }
-                else if (this.PenType == PenType.Selector || this.PenType == PenType.Operator)
+                else if (this.PenType == PenType.Select || this.PenType == PenType.Operator)
                 {
                     // With overlapping nodes, all are deselected, then the first one in GetNodesAt
                     // order whose pixel under the mouse is not fully transparent is selected.
@@ -1819,7 +1819,7 @@ namespace Zalverex.JalteVio.Controls
             int deep = 12;
             // StrokeThickness is read before the null check on item.
             double border = item.StrokeThickness;
-            if (item != null && this.PenType == PenType.Selector)
+            if (item != null && this.PenType == PenType.Select)
             {
                 if (item.GetType() == typeof(QAudioNode))
                 {
@@ -2002,7 +2002,7 @@ namespace Zalverex.JalteVio.Controls
                     }
                 }
             }
-            else if (this.PenType == PenType.Selector)
+            else if (this.PenType == PenType.Select)
             {
                 if (item == null)
                 {
@@ -2172,7 +2172,7 @@ namespace Zalverex.JalteVio.Controls
             p[5] = new System.Windows.Point(rc.Right, center.Y);
             p[6] = new System.Windows.Point(center.X, rc.Bottom);
             p[7] = new System.Windows.Point(rc.Left, center.Y);
-            if (item != null && this.PenType == PenType.Selector)
+            if (item != null && this.PenType == PenType.Select)
             {
                 if (item.GetType() == typeof(QAudioNode))
                 {
@@ -2260,7 +2260,7 @@ namespace Zalverex.JalteVio.Controls
                     }
                 }
             }
-            else if (this.PenType == PenType.Selector)
+            else if (this.PenType == PenType.Select)
             {
                 if (item == null)
                 {

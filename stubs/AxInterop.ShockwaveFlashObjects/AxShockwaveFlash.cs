@@ -1,6 +1,6 @@
 // Stand-in for the Flash player ActiveX wrapper (AxShockwaveFlashObjects.AxShockwaveFlash).
-// A plain WinForms control that plays nothing: it keeps the movie, frame and play state the
-// callers set and read. With no movie loaded it reports no frames.
+// A plain WinForms control that plays nothing: it keeps the movie and frame the callers set and
+// read. With no movie loaded it reports no frames.
 using System.Windows.Forms;
 
 namespace AxShockwaveFlashObjects
@@ -10,23 +10,19 @@ namespace AxShockwaveFlashObjects
         public string Movie { get; set; }
         public bool Loop { get; set; }
         public bool Menu { get; set; }
-        public bool Playing { get; private set; }
         public int FrameNum { get; private set; }
         public int TotalFrames { get; private set; }
 
         public void Play()
         {
-            Playing = true;
         }
 
         public void StopPlay()
         {
-            Playing = false;
         }
 
         public void Stop()
         {
-            Playing = false;
             FrameNum = 0;
         }
 

@@ -5,9 +5,9 @@ using System.IO;
 
 namespace OpenSSL.Core
 {
-    public class BIO : IDisposable
+    public class BIO
     {
-        internal byte[] Data { get; private set; }
+        internal byte[] Data { get; }
 
         private BIO(byte[] data)
         {
@@ -20,11 +20,6 @@ namespace OpenSSL.Core
             if (!mode.StartsWith("r"))
                 throw new NotSupportedException("BIO.File mode " + mode);
             return new BIO(System.IO.File.ReadAllBytes(filename));
-        }
-
-        public void Dispose()
-        {
-            Data = null;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the OpenSSL.NET (ManagedOpenSsl) library, which is not served here: only what
 // ActivationHelper calls. PEM parsing is handed on to BouncyCastle.
-using System;
 using System.IO;
 using System.Text;
 using Org.BouncyCastle.Crypto.Parameters;
@@ -9,9 +8,9 @@ using OpenSSL.Core;
 
 namespace OpenSSL.Crypto
 {
-    public class CryptoKey : IDisposable
+    public class CryptoKey
     {
-        private RsaKeyParameters key;
+        private readonly RsaKeyParameters key;
 
         private CryptoKey(RsaKeyParameters key)
         {
@@ -33,11 +32,6 @@ namespace OpenSSL.Crypto
         public RSA GetRSA()
         {
             return new RSA(key);
-        }
-
-        public void Dispose()
-        {
-            key = null;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         Cancel
     }
 
-    public abstract class CommonFileDialog : IDisposable
+    public class CommonOpenFileDialog : IDisposable
     {
         private sealed class OwnerWindow : IWin32Window
         {
@@ -22,7 +22,8 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         public string InitialDirectory { get; set; }
         public bool EnsurePathExists { get; set; }
-        public string FileName { get; protected set; }
+        public bool IsFolderPicker { get; set; }
+        public string FileName { get; private set; }
 
         public CommonFileDialogResult ShowDialog()
         {
@@ -35,18 +36,11 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
             return Show(owner) ? CommonFileDialogResult.Ok : CommonFileDialogResult.Cancel;
         }
 
-        protected abstract bool Show(IWin32Window owner);
-
         public void Dispose()
         {
         }
-    }
 
-    public class CommonOpenFileDialog : CommonFileDialog
-    {
-        public bool IsFolderPicker { get; set; }
-
-        protected override bool Show(IWin32Window owner)
+        private bool Show(IWin32Window owner)
         {
             if (IsFolderPicker)
             {

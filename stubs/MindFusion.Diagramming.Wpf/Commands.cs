@@ -65,13 +65,10 @@ namespace MindFusion.Diagramming.Wpf.Commands
         private readonly UndoManager _manager;
         internal readonly List<Command> Commands = new List<Command>();
 
-        internal CompositeCmd(UndoManager manager, string title)
+        internal CompositeCmd(UndoManager manager)
         {
             _manager = manager;
-            Title = title;
         }
-
-        internal string Title { get; }
 
         /// <summary>Closes the composite and puts it in the history as one step.</summary>
         public void Execute() => _manager.EndComposite(this);
@@ -133,7 +130,7 @@ namespace MindFusion.Diagramming.Wpf
 
         public CompositeCmd StartComposite(string title)
         {
-            CompositeCmd composite = new CompositeCmd(this, title);
+            CompositeCmd composite = new CompositeCmd(this);
             _open.Push(composite);
             return composite;
         }

@@ -93,35 +93,26 @@ namespace MindFusion.Diagramming.Wpf
         public Command Command { get; }
     }
 
-    /// <summary>Items of a diagram, or a free list when made with new.</summary>
+    /// <summary>Items of a diagram; adding and removing goes through the diagram.</summary>
     public class DiagramItemCollection : Collection<DiagramItem>
     {
         private readonly Diagram _owner;
 
-        public DiagramItemCollection() { }
-
         internal DiagramItemCollection(Diagram owner) { _owner = owner; }
 
-        protected override void InsertItem(int index, DiagramItem item)
-        {
-            if (_owner == null) base.InsertItem(index, item); else _owner.AddItem(item, true);
-        }
+        protected override void InsertItem(int index, DiagramItem item) => _owner.AddItem(item, true);
 
-        protected override void RemoveItem(int index)
-        {
-            if (_owner == null) base.RemoveItem(index); else _owner.RemoveItem(this[index], true);
-        }
+        protected override void RemoveItem(int index) => _owner.RemoveItem(this[index], true);
 
         protected override void SetItem(int index, DiagramItem item)
         {
-            if (_owner == null) { base.SetItem(index, item); return; }
             RemoveItem(index);
             _owner.AddItem(item, true);
         }
 
         protected override void ClearItems()
         {
-            if (_owner == null) base.ClearItems(); else foreach (DiagramItem item in this.ToList()) _owner.RemoveItem(item, true);
+            foreach (DiagramItem item in this.ToList()) _owner.RemoveItem(item, true);
         }
 
         internal void Reset(IEnumerable<DiagramItem> items)

@@ -3,10 +3,13 @@
 // - UDP 3455, "<discover ... action=ping_request>": a <discover> reply with ip_address, devname,
 //   acctnam and acctpwd, sent back to the asking port (Q100WHelper.Search).
 // - UDP 12345, "GetRTSPAddress": "GetRTSPAddress OK <name><pwd>base64 MD5 of the password</pwd>"
-//   to port 12346 of the asker (NetDeviceDiscovery.Search); "Net Cmd <n>" commands (SendCmd).
+//   to port 12346 of the asker (NetDeviceDiscovery.Search); "Net Cmd <n>" commands (SendCmd) are
+//   printed.
 // - HTTP /cgi-ctrl/user/*.cgi with Basic authentication: brightness read (cgiV4lCtl) and write
-//   (cgiIoctlPropietary id 9963776), rotate, zoom (cgiIoctlDcCtrl), auto focus, fill light.
-// It keeps brightness, angle, zoom and light as state and prints every command it gets.
+//   (cgiIoctlPropietary id 9963776); rotate, zoom (cgiIoctlDcCtrl), auto focus and fill light are
+//   accepted. Other paths get 404.
+// It keeps the brightness it is given and prints every command it gets. It listens on 127.0.0.1
+// only, so it hears the program's discovery only where a broadcast reaches the loopback.
 // Run: NetCameraServer.exe [httpPort] [user] [password]. The program reaches it through the camera
 // address it stores (Config.ini [Config-<user>] LastNetDeviceIP): "127.0.0.1", or
 // "127.0.0.1:<httpPort>" when httpPort is not 80; discovery advertises that same address.
@@ -23,12 +26,14 @@ namespace StandIns
     public class CameraServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly UdpClient _discoverClient = new UdpClient(new IPEndPoint(IPAddress.Any, 3455));
-        private readonly UdpClient _commandClient = new UdpClient(new IPEndPoint(IPAddress.Any, 12345));
+        private readonly UdpClient _discoverClient = new UdpClient(new IPEndPoint(IPAddress.Loopback, 3455));
+        private readonly UdpClient _commandClient = new UdpClient(new IPEndPoint(IPAddress.Loopback, 12345));
         private readonly string _address;
         private readonly string _user;
         private readonly string _password;
-        private readonly object _lock = new object();
+        private const string Name = "Camera001";
+        // Requests are handled one at a time, in the accept loop.
+        private int _brightness = 124;
 
         public CameraServer(int httpPort, string user, string password)
         {
@@ -37,12 +42,6 @@ namespace StandIns
             _address = httpPort == 80 ? "127.0.0.1" : "127.0.0.1:" + httpPort;
             _listener.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
         }
-
-        public string Name { get; set; } = "Camera001";
-        public int Brightness { get; private set; } = 124;
-        public int Angle { get; private set; }
-        public int Zoom { get; private set; }
-        public bool Light { get; private set; }
 
         public void Start()
         {
@@ -101,17 +100,6 @@ namespace StandIns
                 byte[] bytes = Encoding.ASCII.GetBytes("GetRTSPAddress OK " + Name + "<pwd>" + pwd + "</pwd>\r\n");
                 _commandClient.Send(bytes, bytes.Length, new IPEndPoint(remote.Address, 12346));
             }
-            else if (text.StartsWith("Net Cmd "))
-            {
-                int cmd;
-                int.TryParse(text.Substring(8).Split('\\', '\r')[0], out cmd);
-                lock (_lock)
-                {
-                    if (cmd == 1) Zoom++;
-                    else if (cmd == 2) Zoom--;
-                    else if (cmd == 5) Angle = Angle == 5 ? 4 : 5;
-                }
-            }
         }
 
         private void Handle(HttpListenerContext context)
@@ -129,27 +117,16 @@ namespace StandIns
             }
             else
             {
-                lock (_lock)
+                if (url.StartsWith("/cgi-ctrl/user/cgiV4lCtl.cgi"))
+                    body = "<?xml version=\"1.0\"?><ZALVEREX><60295424>" + _brightness + "</60295424></ZALVEREX>";
+                else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?id=9963776,value="))
+                    _brightness = int.Parse(url.Substring(url.LastIndexOf('=') + 1));
+                else if (!url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?") && !url.StartsWith("/cgi-ctrl/user/rotate.cgi?-angle=")
+                    && !url.StartsWith("/cgi-ctrl/user/cgiIoctlDcCtrl.cgi?") && !url.StartsWith("/cgi-ctrl/user/adjustfilllight.cgi")
+                    && !url.StartsWith("/cgi-ctrl/user/auto.cgi"))
                 {
-                    if (url.StartsWith("/cgi-ctrl/user/cgiV4lCtl.cgi"))
-                        body = "<?xml version=\"1.0\"?><ZALVEREX><60295424>" + Brightness + "</60295424></ZALVEREX>";
-                    else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?id=9963776,value="))
-                        Brightness = int.Parse(url.Substring(url.LastIndexOf('=') + 1));
-                    else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?"))
-                        body = "OK";
-                    else if (url.StartsWith("/cgi-ctrl/user/rotate.cgi?-angle="))
-                        Angle = int.Parse(url.Substring(url.LastIndexOf('=') + 1));
-                    else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlDcCtrl.cgi?id=1179648"))
-                        Zoom++;
-                    else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlDcCtrl.cgi?id=1245184"))
-                        Zoom--;
-                    else if (url.StartsWith("/cgi-ctrl/user/adjustfilllight.cgi"))
-                        Light = !Light;
-                    else if (!url.StartsWith("/cgi-ctrl/user/auto.cgi"))
-                    {
-                        status = 404;
-                        body = "Not Found";
-                    }
+                    status = 404;
+                    body = "Not Found";
                 }
             }
             byte[] bytes = Encoding.ASCII.GetBytes(body);

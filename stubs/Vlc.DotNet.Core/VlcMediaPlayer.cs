@@ -20,18 +20,9 @@ namespace Vlc.DotNet.Core
         }
 
         private readonly object _sync = new object();
+        private bool _playing;
 
-        public VlcMediaPlayer(DirectoryInfo libDirectory, params string[] options)
-        {
-            LibDirectory = libDirectory;
-            Options = options;
-        }
-
-        public DirectoryInfo LibDirectory { get; private set; }
-        public string[] Options { get; private set; }
         public IAudioManagement Audio { get; } = new AudioManagement();
-        public Uri Media { get; private set; }
-        public bool IsPlaying { get; private set; }
 
         public event EventHandler<VlcMediaPlayerEncounteredErrorEventArgs> EncounteredError;
         public event EventHandler<VlcMediaPlayerEndReachedEventArgs> EndReached;
@@ -43,10 +34,7 @@ namespace Vlc.DotNet.Core
         public void Play(Uri uri, params string[] options)
         {
             lock (_sync)
-            {
-                Media = uri;
-                IsPlaying = true;
-            }
+                _playing = true;
         }
 
         public void Stop()
@@ -54,8 +42,8 @@ namespace Vlc.DotNet.Core
             bool wasPlaying;
             lock (_sync)
             {
-                wasPlaying = IsPlaying;
-                IsPlaying = false;
+                wasPlaying = _playing;
+                _playing = false;
             }
             if (wasPlaying)
                 Stopped?.Invoke(this, new VlcMediaPlayerStoppedEventArgs());
@@ -69,7 +57,7 @@ namespace Vlc.DotNet.Core
         public void Dispose()
         {
             lock (_sync)
-                IsPlaying = false;
+                _playing = false;
         }
     }
 

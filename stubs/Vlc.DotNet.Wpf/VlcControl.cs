@@ -13,7 +13,7 @@ namespace Vlc.DotNet.Wpf
 
         public void CreatePlayer(DirectoryInfo libDirectory, params string[] options)
         {
-            MediaPlayer = new VlcMediaPlayer(libDirectory, options);
+            MediaPlayer = new VlcMediaPlayer();
         }
 
         public void Dispose()

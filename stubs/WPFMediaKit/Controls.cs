@@ -1,5 +1,5 @@
 // Stand-in for WPFMediaKit (DirectShow media elements for WPF). No media engine is behind these
-// plain WPF elements: they draw a black video area, keep the open/play state, and raise
+// plain WPF elements: they draw a black video area, keep the open state, and raise
 // MediaOpened, MediaFailed and MediaClosed where a player would. Nothing decodes or captures, so
 // no frame arrives and playback never reaches its end.
 using System;
@@ -20,8 +20,6 @@ namespace WPFMediaKit.DirectShow.Controls
         public event RoutedEventHandler MediaEnded;
         public event EventHandler<MediaFailedEventArgs> MediaFailed;
 
-        protected bool IsPlaying { get; private set; }
-
         /// <summary>True when a source (file or device) is set.</summary>
         protected abstract bool HasMedia { get; }
 
@@ -33,22 +31,19 @@ namespace WPFMediaKit.DirectShow.Controls
 
         public void Play()
         {
-            IsPlaying = Open();
+            Open();
         }
 
         public void Pause()
         {
-            IsPlaying = false;
         }
 
         public virtual void Stop()
         {
-            IsPlaying = false;
         }
 
         public void Close()
         {
-            IsPlaying = false;
             if (_isOpen)
             {
                 _isOpen = false;
@@ -56,21 +51,20 @@ namespace WPFMediaKit.DirectShow.Controls
             }
         }
 
-        private bool Open()
+        private void Open()
         {
             if (_isOpen || !HasMedia)
             {
-                return _isOpen;
+                return;
             }
             string error = CheckMedia();
             if (error != null)
             {
                 MediaFailed?.Invoke(this, new MediaFailedEventArgs(error, new InvalidOperationException(error)));
-                return false;
+                return;
             }
             _isOpen = true;
             MediaOpened?.Invoke(this, new RoutedEventArgs());
-            return true;
         }
 
         protected override void OnRender(DrawingContext drawingContext)
@@ -79,25 +73,11 @@ namespace WPFMediaKit.DirectShow.Controls
         }
     }
 
-    public class MediaSeekingElement : MediaElementBase
-    {
-        public long MediaPosition { get; set; }
-
-        protected override bool HasMedia
-        {
-            get { return false; }
-        }
-
-        public override void Stop()
-        {
-            base.Stop();
-            MediaPosition = 0;
-        }
-    }
-
-    public class MediaUriElement : MediaSeekingElement
+    public class MediaUriElement : MediaElementBase
     {
         private Uri _source;
+
+        public long MediaPosition { get; set; }
 
         public Uri Source
         {
@@ -113,6 +93,12 @@ namespace WPFMediaKit.DirectShow.Controls
         protected override bool HasMedia
         {
             get { return _source != null; }
+        }
+
+        public override void Stop()
+        {
+            base.Stop();
+            MediaPosition = 0;
         }
 
         protected override string CheckMedia()

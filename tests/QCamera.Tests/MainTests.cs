@@ -81,7 +81,9 @@ namespace QCamera.Tests
                 helper.AccessName = "admin";
                 helper.AccessPassword = "pw";
                 Task send = helper.SendRotation(RotationAngle.RotationAngle_90);
-                HttpListenerContext context = await listener.GetContextAsync();
+                Task<HttpListenerContext> received = listener.GetContextAsync();
+                Assert.Same(received, await Task.WhenAny(received, Task.Delay(TimeSpan.FromSeconds(30))));
+                HttpListenerContext context = await received;
                 Assert.Equal("/cgi-ctrl/user/rotate.cgi?-angle=1", context.Request.RawUrl);
                 Assert.Equal("Basic YWRtaW46cHc=", context.Request.Headers["Authorization"]);
                 context.Response.Close();
@@ -125,7 +127,7 @@ namespace QCamera.Tests
             Assert.Equal("192.0.2.9", NetDeviceDiscovery.ConnectedIP);
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using PaddleOCRSharp;
@@ -18,19 +16,10 @@ namespace QCamera.Tests
     // stubs/VolcOCRServer), hosted here on free loopback ports.
     public class ServiceTests
     {
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public async Task ChatStreamsTheReplyAndAnswersAFunctionCallOnTheSameResponse()
         {
-            using (var server = new ChatServer(FreePort(), "key1"))
+            using (var server = new ChatServer(MainTests.FreePort(), "key1"))
             using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
             {
                 server.Start();
@@ -61,7 +50,7 @@ namespace QCamera.Tests
         [Fact]
         public async Task ChatWithAWrongKeyReportsTheRefusal()
         {
-            using (var server = new ChatServer(FreePort(), "key1"))
+            using (var server = new ChatServer(MainTests.FreePort(), "key1"))
             using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
             {
                 server.Start();
@@ -91,7 +80,7 @@ namespace QCamera.Tests
         [Fact]
         public void OcrRequestIsSignedSoThatTheServerAcceptsItOnlyWithTheRightSecret()
         {
-            using (var server = new OcrServer(FreePort(), "ak1", "sk1"))
+            using (var server = new OcrServer(MainTests.FreePort(), "ak1", "sk1"))
             {
                 server.Start();
                 VolcOCRUser.OCR_URL = server.Url;

@@ -88,7 +88,7 @@ namespace Zalverex.QCamera.Main.Controls
         }
 
         /// <summary>
-        /// Black and width 5 are used for any type other than Pen and Highlight, and the panel's
+        /// Black and width 5 are used for any type other than Pen and Highlighter, and the panel's
         /// PenType is then left as it was.
         /// </summary>
         public void SetPenUserControl(PenType type)

@@ -735,7 +735,7 @@ namespace Zalverex.QCamera.Main.Controls
 
         private void InsertResourceIntoDiagram(ResourceNode node)
         {
-            // Only Picture, Audio and Video add a canvas node. Other types, VideoSub included, add
+            // Only Image, Audio and Video add a canvas node. Other types, Flash included, add
             // nothing. Diagram must be set before this is called.
             if (node.RelResourceType == ResourceType.Image)
             {

@@ -59,7 +59,7 @@ namespace Zalverex.QCamera.Main.Controls
                 //设置像素擦的宽度初始值
                 btnPixel.IsChecked = true;
                 // Setting the value raises ValueChanged, but the width reaches the canvas only if
-                // its PenType is already EraserWidth at this point.
+                // its PenType is already Eraser at this point.
                 qPixelslide.Value = 30;
                 qPixelslide.ToolTip = qPixelslide.Value;
             }
@@ -136,7 +136,7 @@ namespace Zalverex.QCamera.Main.Controls
         }
 
         /// <summary>
-        /// Order matters: PenType is switched to EraserWidth before the width is set, so later
+        /// Order matters: PenType is switched to Eraser before the width is set, so later
         /// slider events are accepted by the PenType check.
         /// </summary>
         public void ResetEraserButtonState()

@@ -13,21 +13,17 @@ namespace MyWPFMediaPlayer.Directshow
     /// </summary>
     public class MyVmr9Allocator : IVMRSurfaceAllocator9, IDisposable
     {
-        private IVMRSurfaceAllocatorNotify9 notify;
-
         public event SurfaceReadyHandler OnSurfaceReady;
 
         public event Action NewAllocatorFrame;
 
         public int AdviseNotify(IVMRSurfaceAllocatorNotify9 lpIVMRSurfAllocNotify)
         {
-            notify = lpIVMRSurfAllocNotify;
             return 0;
         }
 
         public void Dispose()
         {
-            notify = null;
             OnSurfaceReady = null;
             NewAllocatorFrame = null;
         }

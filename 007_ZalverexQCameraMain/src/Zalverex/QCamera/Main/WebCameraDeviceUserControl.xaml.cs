@@ -1,23 +1,20 @@
 using System;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using DirectShowLib;
 using Zalverex.JalteVio.Common;
-using Zalverex.JalteVio.Controls;
 using Zalverex.JalteVio.UI;
 
 namespace Zalverex.QCamera.Main
 {
     /// <summary>
-    /// Picks the web camera for the picture-in-picture node. The document camera in use is left
-    /// out of the list; OK hands the chosen name and device to SelectedWebCamera and closes the
-    /// dialog, Cancel only closes it.
+    /// Picks the web camera for the picture-in-picture node from the camera list (CtrlWebcamList2,
+    /// which leaves out the document camera in use). OK hands the chosen name and device to
+    /// SelectedWebCamera and closes the dialog, Cancel only closes it.
     /// </summary>
     public partial class WebCameraDeviceUserControl : UserControl
     {
         private readonly QDialog dialog;
-        private readonly DsDevice[] devices;
 
         public event Action<string, DsDevice> SelectedWebCamera;
 
@@ -29,38 +26,22 @@ namespace Zalverex.QCamera.Main
             dialog.SetContent(this);
             btnOK.Content = ResService.GetString("OK");
             btnCancel.Content = ResService.GetString("CANCLE");
-            devices = CameraDeviceManager.GetAllAvailableCameraDevice(docCameraDevice).ToArray();
-            cmbDevice.ItemsSource = devices;
-            if (devices.Length > 0)
-            {
-                cmbDevice.SelectedIndex = 0;
-            }
+            btnOK.IsEnabled = ctrlWebcam.LoadDevice(docCameraDevice);
         }
 
         /// <summary>Preselects the camera the node already shows, when it is listed.</summary>
         public string SelWebCameraName
         {
-            set
-            {
-                DsDevice device = devices.FirstOrDefault(d => d.Name == value);
-                if (device != null)
-                {
-                    cmbDevice.SelectedItem = device;
-                }
-            }
-        }
-
-        private void cmbDevice_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            btnOK.IsEnabled = cmbDevice.SelectedItem != null;
+            set { ctrlWebcam.SelectdWebcam = value; }
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            DsDevice device = cmbDevice.SelectedItem as DsDevice;
+            // Reading SelectdWebcam also sets SelectDevice.
+            string name = ctrlWebcam.SelectdWebcam;
             if (SelectedWebCamera != null)
             {
-                SelectedWebCamera(device.Name, device);
+                SelectedWebCamera(name, ctrlWebcam.SelectDevice);
             }
             dialog.Close();
         }

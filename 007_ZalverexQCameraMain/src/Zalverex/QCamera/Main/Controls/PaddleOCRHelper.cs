@@ -28,7 +28,7 @@ namespace Zalverex.QCamera.Main.Controls
     /// </summary>
     public static class PaddleOCRRunHelper
     {
-        public const string RunnerFileName = "PaddleOCRRunner.exe";
+        private const string RunnerFileName = "PaddleOCRRunner.exe";
 
         public static Task<PaddleOCRRunResult> PaddleOCR_Recog_Bat(string strExeDir, string strImagePath, string strLang)
         {

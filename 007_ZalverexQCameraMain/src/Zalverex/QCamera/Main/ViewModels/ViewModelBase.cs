@@ -1,9 +1,7 @@
-using CommunityToolkit.Mvvm.ComponentModel;
-
 namespace Zalverex.QCamera.Main.ViewModels
 {
-    /// <summary>Base of the tool view models: property-change notification.</summary>
-    public abstract class ViewModelBase : ObservableObject
+    /// <summary>Base of the tool view models (ShapeViewModel, EarseViewModel, ...).</summary>
+    public abstract class ViewModelBase
     {
     }
 }

@@ -11,7 +11,7 @@ namespace Zalverex.QCamera.Main.Controls.AngelControl
     public class AngleRotateUserControl : UserControl
     {
         public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(AngleRotateUserControl),
-            new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new PropertyMetadata(0.0));
 
         public AngleRotateUserControl()
         {
