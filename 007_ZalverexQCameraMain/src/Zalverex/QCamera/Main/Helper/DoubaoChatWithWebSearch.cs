@@ -17,7 +17,7 @@ namespace Zalverex.QCamera.Main.Helper
     /// </summary>
     public class DoubaoChatConfig
     {
-        public string ApiUrl { get; set; } = ConfigurationManager.AppSettings["Doubao_ApiUrl"] ?? "https://ark.cn-beijing.volces.com/api/v3/responses";
+        public string ApiUrl { get; set; } = ConfigurationManager.AppSettings["Doubao_ApiUrl"];
         public string ApiKey { get; set; } = ConfigurationManager.AppSettings["Doubao_ApiKey"] ?? "";
         public string Model { get; set; } = ConfigurationManager.AppSettings["Doubao_Model"] ?? "";
     }
