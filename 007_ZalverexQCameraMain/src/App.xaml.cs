@@ -54,6 +54,12 @@ namespace Zalverex.QCamera.Main
                 // Folders and settings are prepared before Run so MainWindow finds them. Startup
                 // swallows its own exceptions, so the window still opens.
                 this.Startup();
+                // The licence and trial check shows its dialogs before any other window; with
+                // OnExplicitShutdown (OnStartup keeps it) closing one does not end the
+                // application. When it refuses, Run is never called and the program ends.
+                this.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                if (!Zalverex.JalteVio.UI.ActivationHelper.Activation())
+                    return;
                 this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
 
                 // Run blocks until the application shuts down, so this constructor only returns

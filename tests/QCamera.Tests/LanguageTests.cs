@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 using Zalverex.QClick.Language;
 
@@ -41,6 +43,24 @@ namespace QCamera.Tests
             var names = QClickLanguageBinder.GetLanguageList(dir).ConvertAll(l => l.Name);
             names.Sort();
             Assert.Equal(new[] { "en-US", "zh-CN" }, names);
+        }
+
+        [Fact]
+        public void EveryListedLanguageFileParsesAndHoldsEveryEnglishKey()
+        {
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Lang");
+            LanguageDictionary english = new QClickLanguageFileParser(Path.Combine(dir, "English.ini")).Create();
+            // LanguageSetting.ini lists "$<file name> = <name shown>", as the Settings dialog reads it.
+            var names = new List<string>();
+            foreach (string line in File.ReadAllLines(Path.Combine(dir, "LanguageSetting.ini")))
+                if (line.StartsWith("$"))
+                    names.Add(line.Split('=')[0].Substring(1).Trim());
+            Assert.Equal(new[] { "English", "Chinese", "Russian" }, names);
+            foreach (string name in names)
+            {
+                LanguageDictionary strings = new QClickLanguageFileParser(Path.Combine(dir, name + ".ini")).Create();
+                Assert.Empty(english.Keys.Except(strings.Keys));
+            }
         }
 
         [Fact]

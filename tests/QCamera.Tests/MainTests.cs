@@ -117,12 +117,15 @@ namespace QCamera.Tests
             Assert.Equal(RotationAngle.RotationAngle_0, helper.CurRotationAngle);
         }
 
+        // The model goes in as a number: to serialize an enum case, xunit reads the attributes of
+        // the enum's assembly, and Main.exe's ThemeInfo needs PresentationFramework, which Mono
+        // lacks, so cases with a Main enum are dropped from discovery.
         [Theory]
-        [InlineData(ZalverexDeviceModel.Q300C, "rtsp://192.0.2.9/video0")]
-        [InlineData(ZalverexDeviceModel.Q100W, "rtsp://192.0.2.9:554/video1.sdp")]
-        public void ConnectedIpComesFromTheModelsStreamAddress(ZalverexDeviceModel model, string url)
+        [InlineData((int)ZalverexDeviceModel.Q300C, "rtsp://192.0.2.9/video0")]
+        [InlineData((int)ZalverexDeviceModel.Q100W, "rtsp://192.0.2.9:554/video1.sdp")]
+        public void ConnectedIpComesFromTheModelsStreamAddress(int model, string url)
         {
-            NetDeviceDiscovery.ConnectedDeviceModel = model;
+            NetDeviceDiscovery.ConnectedDeviceModel = (ZalverexDeviceModel)model;
             NetDeviceDiscovery.ConnectedURL = url;
             Assert.Equal("192.0.2.9", NetDeviceDiscovery.ConnectedIP);
         }

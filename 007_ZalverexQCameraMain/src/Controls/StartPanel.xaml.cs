@@ -40,6 +40,11 @@ namespace Zalverex.QCamera.Main.Controls
 
         private void InitText()
         {
+            mulWinMenuItem.Header = ResService.GetString("SPLIT_VIEW");
+            webcamMenuItem.Header = ResService.GetString("WEBCAM");
+            mediaMenuItem.Header = ResService.GetString("MEDIA");
+            documentMenuItem.Header = ResService.GetString("DOCUMENT");
+            viewFileMenuItem.Header = ResService.GetString("VIEWFILES");
             helpMenuItem.Header = ResService.GetString("HELP");
             help2MenuItem.Header = ResService.GetString("HELP");
             activateMenuItem.Header = ResService.GetString("ACTIVATE");
