@@ -2368,6 +2368,17 @@ namespace Zalverex.QCamera.Main
             (btnMode.DataContent as UCMode).Reset();
         }
 
+        private void btnMode_Checked(object sender, RoutedEventArgs e)
+        {
+            InitModeButtonState();
+            this.diagram.PenType = PenType.Selector;
+        }
+
+        private void earseButton_Checked(object sender, RoutedEventArgs e)
+        {
+            InitEarseButtonState();
+        }
+
 
         public void SetSelectorChecked()
         {

@@ -9,8 +9,8 @@ namespace Zalverex.QCamera.Main
 {
     /// <summary>
     /// Data context of the main toolbar: the pen and shape buttons hand the canvas the tool that
-    /// is chosen in their panel, with that panel's colour and width; undo and redo act on the
-    /// canvas.
+    /// is chosen in their panel, with that panel's colour and width; the text button sets the
+    /// text-box tool; undo and redo act on the canvas.
     /// </summary>
     public class ToolbarViewModel : ViewModelBase
     {
@@ -20,6 +20,7 @@ namespace Zalverex.QCamera.Main
 
         public ICommand PenCommand { get; private set; }
         public ICommand ShapeCommand { get; private set; }
+        public ICommand TextCommand { get; private set; }
         public ICommand UndoCommand { get; private set; }
         public ICommand RedoCommand { get; private set; }
 
@@ -30,7 +31,10 @@ namespace Zalverex.QCamera.Main
             ucPen = pen;
             PenCommand = new QRelayCommand(new Action(() =>
             {
-                qCanvas.PenType = ucPen.GetDiagramType();
+                // The tool is set first: GetDiagramType pushes the tool's colour and width into
+                // the panel, which stores them under the canvas tool.
+                qCanvas.PenType = ucPen.btnHLPen.IsChecked == true ? PenType.Highlighter : PenType.Pen;
+                ucPen.GetDiagramType();
                 qCanvas.PenColor = ucPen.GetColor();
                 qCanvas.PenWidth = ucPen.GetWidth();
             }), () => true);
@@ -40,6 +44,7 @@ namespace Zalverex.QCamera.Main
                 qCanvas.PenColor = ucShape.GetColor();
                 qCanvas.PenWidth = ucShape.GetWidth();
             }), () => true);
+            TextCommand = new QRelayCommand(new Action(() => qCanvas.PenType = PenType.InsertTextBox), () => true);
             UndoCommand = new QRelayCommand(new Action(() => qCanvas.UndoManager.Undo()), () => true);
             RedoCommand = new QRelayCommand(new Action(() => qCanvas.UndoManager.Redo()), () => true);
         }

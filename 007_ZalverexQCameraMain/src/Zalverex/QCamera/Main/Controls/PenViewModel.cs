@@ -23,7 +23,10 @@ namespace Zalverex.QCamera.Main.Controls
             qCanvas = diagram;
             PenCommand = new QRelayCommand(new Action(() =>
             {
-                qCanvas.PenType = ucPen.GetDiagramType();
+                // The tool is set first: GetDiagramType pushes the tool's colour and width into
+                // the panel, which stores them under the canvas tool.
+                qCanvas.PenType = ucPen.btnHLPen.IsChecked == true ? PenType.Highlighter : PenType.Pen;
+                ucPen.GetDiagramType();
                 qCanvas.PenColor = ucPen.GetColor();
                 qCanvas.PenWidth = ucPen.GetWidth();
             }), () => true);
