@@ -142,17 +142,16 @@ namespace Zalverex.QCamera.Main
             //sort the list
             fileNames.Sort((first, second) =>
             {
-                // Orders by the first run of digits as a number, so "img2" comes before "img10".
-                // Digits are searched in the full path, so digits in the folder path are matched
-                // before those in the file name.
+                // Orders by the first run of digits in the file name as a number, so "img2" comes
+                // before "img10" whatever digits the folder path holds.
                 int compareResult = 0;
                 Regex rgx = new Regex(@"\d+");
-                // A path with no digits gives an empty match, and a run longer than a long
+                // A name with no digits gives an empty match, and a run longer than a long
                 // overflows; both make Parse throw, leaving compareResult at 0.
                 try
                 {
-                    long firstNumber = long.Parse(rgx.Match(first).Value);
-                    long secondNumber = long.Parse(rgx.Match(second).Value);
+                    long firstNumber = long.Parse(rgx.Match(Path.GetFileName(first)).Value);
+                    long secondNumber = long.Parse(rgx.Match(Path.GetFileName(second)).Value);
                     compareResult = firstNumber.CompareTo(secondNumber);
                 }
                 catch (Exception)

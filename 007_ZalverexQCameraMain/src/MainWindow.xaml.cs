@@ -1431,7 +1431,7 @@ namespace Zalverex.QCamera.Main
             mainDiagramPanel.SetValue(Grid.ColumnProperty, 0);
             mainDiagramPanel.Width = System.Windows.SystemParameters.PrimaryScreenWidth - 14;
             mainDiagramPanel.Height = System.Windows.SystemParameters.PrimaryScreenHeight - 1 - 54 * GetScaleFactor();
-            clientGrid.Children.Add(mainDiagramPanel);
+            panelGrid.Children.Add(mainDiagramPanel);
 
             CanvasButtonRegisterMessage();
 
@@ -2116,14 +2116,14 @@ namespace Zalverex.QCamera.Main
 
         public void AddUserControl(UserControl uc)
         {
-            MulWindowHelper.ANewUserControl(uc, clientGrid);
+            MulWindowHelper.ANewUserControl(uc, panelGrid);
             // Adding or removing a panel also closes the start menu.
             startMenuPopupWindow.IsOpen = false;
         }
 
         public void RemoveUserControl(UserControl uc)
         {
-            MulWindowHelper.Remove(clientGrid, uc);
+            MulWindowHelper.Remove(panelGrid, uc);
             startMenuPopupWindow.IsOpen = false;
         }
         /// <summary>

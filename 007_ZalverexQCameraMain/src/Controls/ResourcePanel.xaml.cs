@@ -122,9 +122,11 @@ namespace Zalverex.QCamera.Main.Controls
         {
             if (Directory.Exists(fileOrFolder))        //fileOrFolder is folder
             {
-                // Only folders created directly under the root get a node. Deeper folders are
+                // Only folders created directly under the root get a node, once (a new auto-capture
+                // folder is already added by AddFolderNodeToItemSource). Deeper folders are
                 // reached by opening their parent.
-                if (Directory.GetParent(fileOrFolder).FullName.Equals(InitMonitorDirectory, StringComparison.CurrentCultureIgnoreCase))
+                if (Directory.GetParent(fileOrFolder).FullName.Equals(InitMonitorDirectory, StringComparison.CurrentCultureIgnoreCase)
+                    && !this._itemsource.Any(o => o.ResourceFile.Equals(fileOrFolder, StringComparison.CurrentCultureIgnoreCase)))
                 {
                     ResourceNode folderNode = new ResourceNode(fileOrFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, false);
                     this._itemsource.Add(folderNode);
@@ -233,9 +235,9 @@ namespace Zalverex.QCamera.Main.Controls
                     return null;
             }
         }
-        private void AddFolderNodeToItemSource(String newFolder)
+        public void AddFolderNodeToItemSource(String newFolder)
         {
-            ResourceNode folderNode = new ResourceNode(newFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, false);
+            ResourceNode folderNode = new ResourceNode(newFolder, "/Main;component/Resources/Images/ResImage/ResourceFolder.png", NodeType.Folder, true);
             // The new folder becomes the one shown, the auto-capture target and the current
             // directory in one step. Later captures into it then pass the check in
             // AddNodeToItemSource.
@@ -244,6 +246,8 @@ namespace Zalverex.QCamera.Main.Controls
             this.resListBox.ItemsSource = this._currentNode.Children;
             AutoCaptureDirectory = newFolder;
             ResourceCurrentDirectory = newFolder;
+            this.btnCurrentFolder.IsEnabled = true;
+            this.btnCurrentFolder.Visibility = Visibility.Visible;
         }
         private void DeleteNodeFormItemSource(String file)
         {

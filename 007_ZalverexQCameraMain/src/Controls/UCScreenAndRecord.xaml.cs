@@ -401,7 +401,7 @@ namespace Zalverex.QCamera.Main.Controls
             }
             else if (e.OPResult == NewFolderResult.Successful)
             {
-                ((MainWindow)Application.Current.MainWindow).resUserControl.SwitchDirectory(e.NewFolderName);
+                ((MainWindow)Application.Current.MainWindow).resUserControl.AddFolderNodeToItemSource(e.NewFolderName);
                 InitAutoCapture(TimeSpan.FromSeconds(GetTimeSpan()), e.NewFolderName, true);
                 (sender as NewFlolderUserControl).Close();
             }
@@ -412,6 +412,7 @@ namespace Zalverex.QCamera.Main.Controls
                 if (Zalverex.JalteVio.UI.MessageBox.Show(ResService.GetString("STR_FOLDER_IS_EXIST"), ResService.GetString("INFORMATION"), System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Information) == MessageBoxResult.OK)
                 {
                     ((MainWindow)Application.Current.MainWindow).resUserControl.SwitchDirectory(e.NewFolderName);
+                    ResourcePanel.AutoCaptureDirectory = e.NewFolderName;
                     InitAutoCapture(TimeSpan.FromSeconds(GetTimeSpan()), e.NewFolderName, true);
                     (sender as NewFlolderUserControl).Close();
                 }
