@@ -72,11 +72,11 @@ namespace Zalverex.QCamera.Main
                 {
                     if (password.Trim().Length > 0)
                     {
-                        _netDeviceItems[index] = new NetDeviceItem() { Name = machineName, IP = ip, URL = url, IsConnected = url == ConnectedURL, CryptedPassword = password, AccountName = accountName, DevicModel = DevicModel };
+                        _netDeviceItems[index] = new NetDeviceItem() { Name = machineName, IP = ip, URL = url, IsConnected = url == ConnectedURL, Password = password, CryptedPassword = NetDeviceItem.encryptMd5(password), AccountName = accountName, DevicModel = DevicModel };
                     }
                     else
                     {
-                        _netDeviceItems[index] = new NetDeviceItem() { Name = machineName, IP = ip, URL = url, IsConnected = url == ConnectedURL, CryptedPassword = password, AccountName = accountName, DevicModel = DevicModel };
+                        _netDeviceItems[index] = new NetDeviceItem() { Name = machineName, IP = ip, URL = url, IsConnected = url == ConnectedURL, Password = password, CryptedPassword = NetDeviceItem.encryptMd5(password), AccountName = accountName, DevicModel = DevicModel };
                     }
                     
                 }
@@ -267,6 +267,7 @@ namespace Zalverex.QCamera.Main
             if (searchClient == null)
             {
                 searchClient = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+                searchClient.EnableBroadcast = true;
             }
 
             if (RemainSendTime == DefaultSendTime)

@@ -844,12 +844,12 @@ namespace Zalverex.QCamera.Main
                 }
 
                 (Application.Current.MainWindow as MainWindow).AdjustVideoSource(3840, 2160);
+                NetDeviceDiscovery.ConnectedURL = item.URL;
+                NetDeviceDiscovery.ConnectedDeviceModel = item.DevicModel;
                 (Application.Current.MainWindow as MainWindow).doCameraNode.SetNetDeviceMute(chkRtspMute.IsChecked.HasValue ? chkRtspMute.IsChecked.Value : false);
                 (Application.Current.MainWindow as MainWindow).doCameraNode.StartNetDevice(new Uri(item.URL), false);
                 (Application.Current.MainWindow as MainWindow).EnableNetDeviceFuction();
 
-                NetDeviceDiscovery.ConnectedURL = item.URL;
-                NetDeviceDiscovery.ConnectedDeviceModel = item.DevicModel;
                 SettingService.Set("Config-" + Environment.UserName, "LastNetDeviceIP", NetDeviceDiscovery.ConnectedIP);
                 SettingService.Set("Connection", "LastDeviceModel", string.Format("{0}", (int)NetDeviceDiscovery.ConnectedDeviceModel));
                 if (NetDeviceDiscovery.ConnectedDeviceModel == ZalverexDeviceModel.Q100W)
@@ -860,7 +860,16 @@ namespace Zalverex.QCamera.Main
 
                     SettingService.Set("Connection", "LastAccessName", QCamera.Q100WHelper.Q100WHelper.Instance.AccessName);
                     SettingService.Set("Connection", "LastAccessPassword", QCamera.Q100WHelper.Q100WHelper.Instance.AccessPassword);
-
+                    this.Dispatcher.Invoke(async delegate
+                    {
+                        await QCamera.Q100WHelper.Q100WHelper.Instance.GetBrightness();
+                        Brightness brightness = new Brightness();
+                        brightness.Min = 0;
+                        brightness.Max = 255;
+                        brightness.Current = QCamera.Q100WHelper.Q100WHelper.Instance.CurrentBrightness;
+                        brightness.SlideEnable = true;
+                        (Application.Current.MainWindow as MainWindow).UCNetBright.InitData(brightness);
+                    });
                 }
                 btnOpenNetDevice.Content = ResService.GetString("DISCONNECT");
 

@@ -8,11 +8,12 @@
 // - HTTP /cgi-ctrl/user/*.cgi with Basic authentication: brightness read (cgiV4lCtl) and write
 //   (cgiIoctlPropietary id 9963776); rotate, zoom (cgiIoctlDcCtrl), auto focus and fill light are
 //   accepted. Other paths get 404.
-// It keeps the brightness it is given and prints every command it gets. It listens on 127.0.0.1
-// only, so it hears the program's discovery only where a broadcast reaches the loopback.
-// Run: NetCameraServer.exe [httpPort] [user] [password]. The program reaches it through the camera
-// address it stores (Config.ini [Config-<user>] LastNetDeviceIP): "127.0.0.1", or
-// "127.0.0.1:<httpPort>" when httpPort is not 80; discovery advertises that same address.
+// It keeps the brightness it is given and prints every command it gets. HTTP listens on 127.0.0.1;
+// the two UDP ports take datagrams on any local address, so the program's subnet broadcasts reach
+// them.
+// Run: NetCameraServer.exe [httpPort] [user] [password]. The program builds rtsp://<ip>:554 and
+// http://<ip>/ from one address, so for the program start it on port 80 and store
+// LastNetDeviceIP = 127.0.0.1 (Config.ini [Config-<user>]); discovery advertises 127.0.0.1.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -26,9 +27,8 @@ namespace StandIns
     public class CameraServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly UdpClient _discoverClient = new UdpClient(new IPEndPoint(IPAddress.Loopback, 3455));
-        private readonly UdpClient _commandClient = new UdpClient(new IPEndPoint(IPAddress.Loopback, 12345));
-        private readonly string _address;
+        private readonly UdpClient _discoverClient = new UdpClient(new IPEndPoint(IPAddress.Any, 3455));
+        private readonly UdpClient _commandClient = new UdpClient(new IPEndPoint(IPAddress.Any, 12345));
         private readonly string _user;
         private readonly string _password;
         private const string Name = "Camera001";
@@ -39,7 +39,6 @@ namespace StandIns
         {
             _user = user;
             _password = password;
-            _address = httpPort == 80 ? "127.0.0.1" : "127.0.0.1:" + httpPort;
             _listener.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
         }
 
@@ -85,7 +84,7 @@ namespace StandIns
             if (!text.Contains("action=ping_request"))
                 return;
             Console.WriteLine("discover from " + remote);
-            string reply = "<discover ver=mz1.0 action=ping_response>\r\n<ip_address>" + _address + "</ip_address>\r\n<devname>" + Name
+            string reply = "<discover ver=mz1.0 action=ping_response>\r\n<ip_address>127.0.0.1</ip_address>\r\n<devname>" + Name
                 + "</devname>\r\n<acctnam>" + _user + "</acctnam>\r\n<acctpwd>" + _password + "</acctpwd>\r\n</discover>\r\n\r\n";
             byte[] bytes = Encoding.ASCII.GetBytes(reply);
             _discoverClient.Send(bytes, bytes.Length, remote);
@@ -118,7 +117,7 @@ namespace StandIns
             else
             {
                 if (url.StartsWith("/cgi-ctrl/user/cgiV4lCtl.cgi"))
-                    body = "<?xml version=\"1.0\"?><ZALVEREX><60295424>" + _brightness + "</60295424></ZALVEREX>";
+                    body = "<ZALVEREX><60295424>" + _brightness + "</60295424></ZALVEREX>";
                 else if (url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?id=9963776,value="))
                     _brightness = int.Parse(url.Substring(url.LastIndexOf('=') + 1));
                 else if (!url.StartsWith("/cgi-ctrl/user/cgiIoctlPropietary.cgi?") && !url.StartsWith("/cgi-ctrl/user/rotate.cgi?-angle=")
@@ -146,7 +145,7 @@ namespace StandIns
             using (var server = new CameraServer(port, args.Length > 1 ? args[1] : "admin", args.Length > 2 ? args[2] : "9999"))
             {
                 server.Start();
-                Console.WriteLine("Camera stand-in: HTTP on 127.0.0.1:" + port + ", UDP 3455 and 12345; Ctrl+C stops it.");
+                Console.WriteLine("Camera stand-in: HTTP on 127.0.0.1:" + port + " (the program needs port 80), UDP 3455 and 12345; Ctrl+C stops it.");
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
                 stop.WaitOne();

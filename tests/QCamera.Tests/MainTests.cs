@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using StandIns;
 using Xunit;
 using Zalverex.JalteVio.BLL;
 using Zalverex.JalteVio.Common;
@@ -115,6 +116,23 @@ namespace QCamera.Tests
             }
             Assert.NotNull(error);
             Assert.Equal(RotationAngle.RotationAngle_0, helper.CurRotationAngle);
+        }
+
+        [Fact]
+        public async Task BrightnessSetOnTheCameraStandInReadsBack()
+        {
+            int port = FreePort();
+            using (var server = new CameraServer(port, "admin", "pw"))
+            {
+                server.Start();
+                Q100WHelper helper = Q100WHelper.Instance;
+                helper.TargetIPAddress = "127.0.0.1:" + port;
+                helper.AccessName = "admin";
+                helper.AccessPassword = "pw";
+                await helper.SendBrightness(57);
+                await helper.GetBrightness();
+                Assert.Equal(57, helper.CurrentBrightness);
+            }
         }
 
         [Theory]
