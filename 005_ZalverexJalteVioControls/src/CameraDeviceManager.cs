@@ -35,8 +35,9 @@ namespace Zalverex.JalteVio.Controls
             QD5000=9,
             QPC80H3=10,
             Other = 11,
-            // No path fragment is known for these two, so GetCameraType never returns them.
-            DC30 = 12,
+            // DC30 is the usb#vid_0000&pid_5001 camera that GetCameraType gives as QPC35. No path
+            // fragment is known for Q100W, so GetCameraType never returns it.
+            DC30 = QPC35,
             Q100W = 13
         }
 
@@ -1491,13 +1492,13 @@ namespace Zalverex.JalteVio.Controls
         public IntPtr dwData;
 
         /// <summary>
-        /// 消息主体
-        /// </summary>
-        public string lpData;
-
-        /// <summary>
         /// 消息体的大小
         /// </summary>
         public int cbData;
+
+        /// <summary>
+        /// 消息主体
+        /// </summary>
+        public string lpData;
     }
 }

@@ -160,6 +160,9 @@ namespace Zalverex.JalteVio.UI
 
         public void SaveCapture(string path)
         {
+            // Save As after the time-out ended the capture (dialog left open) finds no selection and does nothing.
+            if (selectionRegion.IsEmpty)
+                return;
             MaskWindowOwner.ScreenCaptureOwner.OnScreenCaptureCompleted(null, MaskWindowOwner.GetCapture(selectionRegion), path);
         }
 

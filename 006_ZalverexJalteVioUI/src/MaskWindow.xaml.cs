@@ -23,8 +23,9 @@ namespace Zalverex.JalteVio.UI
             InitializeComponent();
             this.screenCapture = screenCapture;
             maskCanvas.MaskWindowOwner = this;
-            // A capture left alone for the time-out ends as cancelled.
+            // A capture left alone for the time-out, counted from the last mouse move, ends as cancelled.
             timeOutTimer.Tick += (s, e) => maskCanvas.ExitCapture();
+            MouseMove += (s, e) => { if (timeOutTimer.IsEnabled) { timeOutTimer.Stop(); timeOutTimer.Start(); } };
             Init();
         }
 

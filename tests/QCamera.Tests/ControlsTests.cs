@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -85,6 +86,27 @@ namespace QCamera.Tests
             Assert.Equal(CameraDeviceManager.CameraType.QIT25, CameraDeviceManager.GetCameraType(@"\\?\usb#vid_eb1a&pid_7595&mi_00#7&2f3a&0&0000#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global"));
             Assert.Equal(CameraDeviceManager.CameraType.Other, CameraDeviceManager.GetCameraType(@"\\?\USB#VID_EB1A&PID_7595&MI_00#7&2f3a&0&0000#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global"));
             Assert.Equal(CameraDeviceManager.CameraType.Other, CameraDeviceManager.GetCameraType(@"\\?\root#image#0000#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global"));
+        }
+
+        [Fact]
+        public void The5001CameraIsTheTypeTheButtonServiceIsStartedFor()
+        {
+            Assert.Equal(CameraDeviceManager.CameraType.DC30, CameraDeviceManager.GetCameraType(@"\\?\usb#vid_0000&pid_5001&mi_00#7&1a2b&0&0000#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global"));
+        }
+
+        [Fact]
+        public void CopyDataStructReadsTheStringOfAWindowsCopyData()
+        {
+            // COPYDATASTRUCT as Windows lays it out: dwData, cbData (padded to a pointer), lpData.
+            IntPtr text = Marshal.StringToHGlobalAnsi("OneClick"), cds = Marshal.AllocHGlobal(3 * IntPtr.Size);
+            Marshal.WriteIntPtr(cds, IntPtr.Zero);
+            Marshal.WriteIntPtr(cds, IntPtr.Size, (IntPtr)9);
+            Marshal.WriteIntPtr(cds, 2 * IntPtr.Size, text);
+            CopyDataStruct read = (CopyDataStruct)Marshal.PtrToStructure(cds, typeof(CopyDataStruct));
+            Marshal.FreeHGlobal(cds);
+            Marshal.FreeHGlobal(text);
+            Assert.Equal("OneClick", read.lpData);
+            Assert.Equal(9, read.cbData);
         }
 
         [Fact]
