@@ -5,7 +5,8 @@
 // without the right "Bearer" key gets 401; a function call output or previous_response_id that
 // names no response it issued gets 400.
 // Run: DoubaoChatServer.exe [port] [apiKey]; point App.config's Doubao_ApiUrl at
-// http://127.0.0.1:<port>/api/v3/responses and Doubao_ApiKey at the key.
+// http://127.0.0.1:<port>/api/v3/responses and Doubao_ApiKey at the key. The default key is empty,
+// as the shipped Doubao_ApiKey is: it takes a bare "Bearer" and refuses any other key.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -60,7 +61,8 @@ namespace StandIns
             HttpListenerResponse response = context.Response;
             try
             {
-                if (context.Request.Headers["Authorization"] != "Bearer " + _apiKey)
+                // An empty key arrives as "Bearer" alone, the header's trailing space trimmed.
+                if ((context.Request.Headers["Authorization"] ?? "").Trim() != ("Bearer " + _apiKey).Trim())
                 {
                     Reply(response, 401, Error("AuthenticationError", "The API key is missing or wrong."));
                     return;

@@ -2,13 +2,16 @@
 // POST /?Action=OCRNormal&Version=2020-08-26 with a form body holding image_base64, signed with
 // HMAC-SHA256 (Authorization "HMAC-SHA256 Credential=AK/date/region/service/request,
 // SignedHeaders=..., Signature=..."). It checks the key id, the body hash and the signature with
-// its own secret key, and decodes the image. It recognises no text: a good request gets a result
-// with no lines ({"data":{"line_texts":[],"polygons":[]}}). A bad one gets
-// {"ResponseMetadata":{"Error":{"Code":...,"Message":...}}}.
+// its own secret key, decodes the image and recognises it with RapidOcrNet (PaddleOCR PP-OCRv5
+// models as ONNX, the package's Latin-script set): a good request gets each line's text and the four
+// corners of its box ({"data":{"line_texts":["..."],"polygons":[[[x,y],[x,y],[x,y],[x,y]]]}}). A bad
+// one, or a body that is not a picture, gets {"ResponseMetadata":{"Error":{"Code":...,"Message":...}}}.
 // Run: VolcOCRServer.exe [port] [AK] [SK]; point App.config's VolcOCR_Url at http://127.0.0.1:<port>
 // and set VolcOCRUser.AK/SK to the same keys.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using RapidOcrNet;
+using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,11 +29,13 @@ namespace StandIns
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _ak;
         private readonly string _sk;
+        private readonly RapidOcr _ocr = new RapidOcr();
 
         public OcrServer(int port, string ak, string sk)
         {
             _ak = ak;
             _sk = sk;
+            _ocr.InitModels();
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             Url = "http://127.0.0.1:" + port;
         }
@@ -55,6 +60,7 @@ namespace StandIns
         public void Dispose()
         {
             _listener.Close();
+            _ocr.Dispose();
         }
 
         private void Handle(HttpListenerContext context)
@@ -80,17 +86,24 @@ namespace StandIns
                 Reply(context.Response, 404, Error("InvalidActionOrVersion", "Unknown action " + Get(queryParams, "Action") + " " + Get(queryParams, "Version")));
                 return;
             }
+            OcrResult result;
             try
             {
                 byte[] image = Convert.FromBase64String(Get(ParseForm(Encoding.UTF8.GetString(body)), "image_base64"));
                 if (image.Length == 0) throw new FormatException("empty image");
+                using (SKBitmap bitmap = SKBitmap.Decode(image) ?? throw new FormatException("no picture decoded"))
+                {
+                    lock (_ocr) result = _ocr.Detect(bitmap, RapidOcrOptions.Default);
+                }
             }
-            catch (FormatException ex)
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException) // SKBitmap.Decode: no codec for the bytes
             {
                 Reply(context.Response, 400, Error("InvalidImage", "image_base64 is not a picture: " + ex.Message));
                 return;
             }
-            Reply(context.Response, 200, new JObject { ["data"] = new JObject { ["line_texts"] = new JArray(), ["polygons"] = new JArray() } });
+            var lines = new JArray(result.TextBlocks.Select(b => b.Text));
+            var polygons = new JArray(result.TextBlocks.Select(b => new JArray(b.BoxPoints.Select(p => new JArray(p.X, p.Y)))));
+            Reply(context.Response, 200, new JObject { ["data"] = new JObject { ["line_texts"] = lines, ["polygons"] = polygons } });
         }
 
         // Rebuilds the canonical request from what arrived, as Signer builds it, and returns why
@@ -167,6 +180,8 @@ namespace StandIns
         private static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8020;
+            // The package's models are read from models/v5 under the current folder: the program's own.
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             using (var server = new OcrServer(port, args.Length > 1 ? args[1] : "", args.Length > 2 ? args[2] : ""))
             {
                 server.Start();

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,20 +15,21 @@ using Zalverex.QCamera.Main.Helper;
 
 namespace QCamera.Tests
 {
-    // The chat and OCR clients against their stand-in servers (stubs/DoubaoChatServer,
-    // stubs/VolcOCRServer), hosted here on free loopback ports.
+    // The chat and OCR clients against their stand-in servers on free loopback ports:
+    // stubs/DoubaoChatServer hosted here, stubs/VolcOCRServer (net10.0) started with dotnet, as is
+    // the OCR runner stubs/PaddleOCRRunner, on a picture of a printed word.
     public class ServiceTests
     {
         [Fact]
         public async Task ChatStreamsTheReplyAndAnswersAFunctionCallOnTheSameResponse()
         {
-            using (var server = new ChatServer(MainTests.FreePort(), "key1"))
+            // The stand-in's default key against the key and model the program ships.
+            using (var server = new ChatServer(MainTests.FreePort(), ""))
             using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
             {
                 server.Start();
                 var chat = new DoubaoChatWithWebSearch();
                 chat.Config.ApiUrl = server.Url;
-                chat.Config.ApiKey = "key1";
                 string shown = "";
                 Action<ResponsesApiResult.E_Status, string> onStatus = (status, text) => shown += text;
                 var errors = new List<string>();
@@ -65,10 +69,33 @@ namespace QCamera.Tests
             }
         }
 
-        static string Recognise(string sk)
+        // A picture of one printed English word, as the camera would give it.
+        static string WordPicture()
         {
             string picture = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            using (var bitmap = new Bitmap(400, 120))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var font = new Font(FontFamily.GenericSansSerif, 40))
+            {
+                graphics.Clear(Color.White);
+                graphics.DrawString("Camera", font, Brushes.Black, 20, 20);
+                bitmap.Save(picture, ImageFormat.Png);
+            }
+            return picture;
+        }
+
+        // A net10.0 program copied beside the tests, started with dotnet as its apphost may not run here.
+        static Process StartDotnet(string dll, string args)
+        {
+            return Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll) + "\" " + args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+        }
+
+        static string Recognise(string picture, string sk)
+        {
             var done = new TaskCompletionSource<string>();
             VolcOCRUser.AK = "ak1";
             VolcOCRUser.SK = sk;
@@ -78,31 +105,43 @@ namespace QCamera.Tests
         }
 
         [Fact]
-        public void OcrRequestIsSignedSoThatTheServerAcceptsItOnlyWithTheRightSecret()
+        public void OcrRequestIsSignedSoThatTheServerReadsThePictureOnlyWithTheRightSecret()
         {
-            using (var server = new OcrServer(MainTests.FreePort(), "ak1", "sk1"))
+            int port = MainTests.FreePort();
+            using (Process server = StartDotnet(Path.Combine("VolcOCRServer", "VolcOCRServer.dll"), port + " ak1 sk1"))
             {
-                server.Start();
-                VolcOCRUser.OCR_URL = server.Url;
+                try
+                {
+                    server.StandardOutput.ReadLine(); // "OCR stand-in at ...": it listens
+                    VolcOCRUser.OCR_URL = "http://127.0.0.1:" + port;
+                    string picture = WordPicture();
 
-                OcrResultParam blocks;
-                Assert.Equal("", VolcOCRUser.ParseResult(Recognise("sk1"), out blocks));
-                Assert.Empty(blocks.TextBlocks);
-                Assert.Equal("Error Message:The request signature does not match.", Recognise("sk2"));
+                    OcrResultParam blocks;
+                    Assert.Equal("Camera\n", VolcOCRUser.ParseResult(Recognise(picture, "sk1"), out blocks));
+                    Assert.Equal(4, Assert.Single(blocks.TextBlocks).BoxPoints.Count);
+                    Assert.Equal("Error Message:The request signature does not match.", Recognise(picture, "sk2"));
+                }
+                finally
+                {
+                    server.Kill();
+                }
             }
         }
 
         [Fact]
-        public void PaddleOcrRunnerOutputGivesTextBlocksWithTheirBoxes()
+        public void PaddleOcrRunnerOutputGivesTheWordWithItsBox()
         {
-            string output = "{\"TextBlocks\":[{\"Text\":\"Zoom\",\"BoxPoints\":[{\"X\":10,\"Y\":5},{\"X\":60,\"Y\":5},{\"X\":60,\"Y\":20},{\"X\":10,\"Y\":20}]},"
-                + "{\"Text\":\"文档\",\"BoxPoints\":[]}]}";
+            string picture = WordPicture();
+            string output;
+            using (Process runner = StartDotnet(Path.Combine("PaddleOCRRunner", "PaddleOCRRunner.dll"), "\"" + picture + "\" English \"" + picture + ".marked.png\""))
+            {
+                output = runner.StandardOutput.ReadToEnd();
+                runner.WaitForExit();
+            }
             OcrResultParam result;
-            Assert.Equal("Zoom\r\n文档\r\n", PaddleOCRRunHelper.ParseResult(output, out result));
-            Assert.Equal(2, result.TextBlocks.Count);
-            Assert.Equal(4, result.TextBlocks[0].BoxPoints.Count);
-            Assert.Equal(60f, result.TextBlocks[0].BoxPoints[2].X);
-            Assert.Equal(20f, result.TextBlocks[0].BoxPoints[2].Y);
+            Assert.Equal("Camera\r\n", PaddleOCRRunHelper.ParseResult(output, out result));
+            Assert.Equal(4, Assert.Single(result.TextBlocks).BoxPoints.Count);
+            Assert.True(File.Exists(picture + ".marked.png"));
         }
     }
 }

@@ -269,6 +269,9 @@ namespace Zalverex.QCamera.Main.Controls
              
 
                 //注册事件响应
+                // Removed first: a send that was refused, cancelled or timed out left them attached.
+                ResponsesApiResult.OnStatusChanged -= _statusChangedHandler;
+                ResponsesApiResult.OnFunctionCall -= _functionCallHandler;
                 ResponsesApiResult.OnStatusChanged += _statusChangedHandler;
                 ResponsesApiResult.OnFunctionCall += _functionCallHandler;
 

@@ -21,14 +21,14 @@ namespace Zalverex.QCamera.Main.Controls
     }
 
     /// <summary>
-    /// Runs the PaddleOCR runner, PaddleOCRRunner.exe in the program folder, as
+    /// Runs the PaddleOCR runner, PaddleOCRRunner.exe in the program's PaddleOCRRunner folder, as
     /// PaddleOCRRunner.exe "image" "language" "output picture". It prints the result as JSON, e.g.
     /// {"TextBlocks":[{"Text":"ABC","BoxPoints":[{"X":10,"Y":5},{"X":60,"Y":5},{"X":60,"Y":20},{"X":10,"Y":20}]}]},
     /// and writes the picture with the boxes drawn to the output path.
     /// </summary>
     public static class PaddleOCRRunHelper
     {
-        private const string RunnerFileName = "PaddleOCRRunner.exe";
+        private static readonly string RunnerFileName = Path.Combine("PaddleOCRRunner", "PaddleOCRRunner.exe");
 
         public static Task<PaddleOCRRunResult> PaddleOCR_Recog_Bat(string strExeDir, string strImagePath, string strLang)
         {
