@@ -116,7 +116,7 @@ namespace Zalverex.QCamera.Main
             return bVerified;
         }
 
-        public static string ConnectedURL { get; set; }
+        public static string ConnectedURL { get; set; } = string.Empty;
 
         public static string ConnectedIP
         {
