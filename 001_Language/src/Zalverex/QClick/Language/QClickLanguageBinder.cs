@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace Zalverex.QClick.Language
 {
@@ -96,7 +97,14 @@ namespace Zalverex.QClick.Language
             foreach (string f in Directory.GetFiles(path))
             {
                 string name = languageNameRegex.Match(Path.GetFileNameWithoutExtension(f)).Groups["lang"].Value;
-                langList.Add(new LanguageInfo(name));
+                try
+                {
+                    langList.Add(new LanguageInfo(name));
+                }
+                catch (CultureNotFoundException)
+                {
+                    // Files whose names are not culture codes are skipped.
+                }
             }
             return langList;
         }
