@@ -110,19 +110,22 @@ namespace Zalverex.JalteVio.Common
                         rootFile1 = rootFile1.Substring(0, rootFile1.IndexOf("\\") + 1);
                     }
                     string FileName = Path.GetFileName(theEntry.Name);
+                    string fullRoot = Path.GetFullPath(fileDir) + Path.DirectorySeparatorChar;
+                    if (!Path.GetFullPath(Path.Combine(fileDir, theEntry.Name)).StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase))
+                        continue;
                     if (!isSameFile)
                     {
                         string rootFile2 = Path.GetDirectoryName(theEntry.Name);
                         //得到根目录下的第一级子文件夹下的文件夹全名称
-                        if (rootFile2 != " ")
+                        if (rootFile2 != "")
                         {
-                            if (!Directory.Exists(fileDir + "\\" + rootFile2))
+                            rootDir = fileDir + "\\" + rootFile2;
+                            if (!Directory.Exists(rootDir))
                             {
-                                rootDir = fileDir + "\\" + rootFile2;
                                 Directory.CreateDirectory(rootDir);
                             }
                         }
-                        else if (rootFile2 == " " && FileName != "")
+                        else if (rootFile2 == "" && FileName != "")
                         {
                             rootDir = fileDir;
                             rootFile = FileName;
