@@ -100,16 +100,17 @@ namespace Zalverex.JalteVio.Core.Messaging
         }
 
         /// <summary>
-        /// The shared list is walked without the map lock. Subscribing to the same message while a
-        /// publish is running can change the list during ForEach.
+        /// Walks a copy of the list it is given, so subscribing to the same message while a publish
+        /// is running does not change the list during ForEach.
         /// </summary>
         protected virtual void DoCallback(List<WeakAction> actions, bool isAsyn, params object[] args)
         {
             if (null != actions)
             {
+                var copy = new List<WeakAction>(actions);
                 Action cb = () =>
                 {
-                    actions.ForEach(action =>
+                    copy.ForEach(action =>
                     {
                         // Null when the target has been collected. IsMatchParam then returns
                         // false, so dead subscribers are skipped, but they are never removed from
@@ -222,8 +223,8 @@ namespace Zalverex.JalteVio.Core.Messaging
             }
 
             /// <summary>
-            /// Read without the lock, yet it removes empty lists. Running at the same time as
-            /// AddAction or RemoveAction can corrupt the dictionary.
+            /// Read under the lock, and it removes empty lists. Returns the stored list itself, which
+            /// OnceOffMessenger empties as it delivers.
             /// </summary>
             internal List<WeakAction> this[T1 msg]
             {
@@ -231,17 +232,20 @@ namespace Zalverex.JalteVio.Core.Messaging
                 {
                     if (null == msg) return null;
 
-                    if (!_map.ContainsKey(msg))
-                        return null;
-
-                    var actions = _map[msg];
-                    if (actions == null || actions.Count == 0)
+                    lock (_map)
                     {
-                        _map.Remove(msg);
-                        return null;
-                    }
+                        if (!_map.ContainsKey(msg))
+                            return null;
 
-                    return actions;
+                        var actions = _map[msg];
+                        if (actions == null || actions.Count == 0)
+                        {
+                            _map.Remove(msg);
+                            return null;
+                        }
+
+                        return actions;
+                    }
                 }
             }
         }
