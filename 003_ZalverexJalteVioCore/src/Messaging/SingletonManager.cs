@@ -8,8 +8,8 @@ namespace Zalverex.JalteVio.Core.Messaging
     public static class SingletonManager
     {
         /// <summary>
-        /// The dictionary is shared across types, but the lock is per type. Two different T values
-        /// can add at the same time.
+        /// The dictionary is shared across types and guarded by a single lock on the dictionary
+        /// itself.
         /// </summary>
         private static Dictionary<Type, object> cache = new Dictionary<Type, object>();
 
@@ -21,8 +21,8 @@ namespace Zalverex.JalteVio.Core.Messaging
         public static T GetInstance<T>(params object[] args)
         {
             Type type = typeof(T);
-            // Locks on the Type object, which other code can also lock.
-            lock (type)
+            // Locks on the shared dictionary, which is private to this class.
+            lock (cache)
             {
                 if (!cache.ContainsKey(type))
                 {
