@@ -181,10 +181,11 @@ namespace Zalverex.QClick.Logging
 
 			m_sId = cfg.GetString("parent::*/@id");
 
+			string sDefaultDir = m_sLogDir;
 			m_sLogDir = cfg.GetString("log_directory", m_sLogDir);
-			// Under ASP.NET the configured directory is treated as a virtual path and mapped to a
+			// Under ASP.NET a configured directory is treated as a virtual path and mapped to a
 			// physical one.
-			if (HttpContext.Current != null)
+			if (HttpContext.Current != null && m_sLogDir != sDefaultDir)
 			{
 				m_sLogDir = HttpContext.Current.Server.MapPath(m_sLogDir);
 			}
