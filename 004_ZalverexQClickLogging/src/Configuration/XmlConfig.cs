@@ -515,7 +515,7 @@ namespace Zalverex.QClick.Logging.Configuration
                 XmlNode parent = node.ParentNode;
                 if ( node is XmlAttribute )
                 {
-                    parent.Attributes.Remove( (XmlAttribute) node );
+                    ((XmlAttribute) node).OwnerElement.Attributes.Remove( (XmlAttribute) node );
                     return;
                 }
 
@@ -1895,10 +1895,10 @@ namespace Zalverex.QClick.Logging.Configuration
         /// <returns>The xml resource</returns>
         public string GetXmlResource( string sXpathResourceElements, string sResourceId )
         {
-            // The value element name passed here is "version" and the version attribute is "id".
-            // The resulting path is [@id='<resource>']/version[@id='default'], which does not
-            // match the value/@version layout in the summary example.
-            return GetXmlResource( sXpathResourceElements, "id", sResourceId, "version", "id", "default" );
+            // The value element name passed here is "value" and the version attribute is "version".
+            // The resulting path is [@id='<resource>']/value[@version='default'], which matches
+            // the value/@version layout in the summary example.
+            return GetXmlResource( sXpathResourceElements, "id", sResourceId, "value", "version", "default" );
         }
 
         /// <summary>
@@ -1912,7 +1912,7 @@ namespace Zalverex.QClick.Logging.Configuration
         /// <returns>The xml resource</returns>
         public string GetXmlResource( string sXpathResourceElements, string sResourceId, string sVersion )
         {
-             return GetXmlResource( sXpathResourceElements, "id", sResourceId, "version", "id", sVersion );
+             return GetXmlResource( sXpathResourceElements, "id", sResourceId, "value", "version", sVersion );
         }
 
         /// <summary>
@@ -2268,12 +2268,13 @@ namespace Zalverex.QClick.Logging.Configuration
                 {
                     Cryptographer crypto = new Cryptographer( ( ICryptoProvider ) m_CryptoProviders[ name_value_elem.GetAttribute( tag.crypto_key_ref ) ] );
                     string sCryptoValue = crypto.EncryptToBase64Text( sValue );
-                    // The new text is added after the existing content rather than replacing it,
-                    // unlike SetStringValue.
+                    // The existing content is cleared first, as in SetStringValue.
+                    node.InnerText = string.Empty;
                     node.AppendChild( CData( sCryptoValue ) );
                 }
                 else
                 {
+                    node.InnerText = string.Empty;
                     node.AppendChild( CData( sValue ) );
                 }
 
@@ -2294,8 +2295,8 @@ namespace Zalverex.QClick.Logging.Configuration
                 if ( node == null )
                     throw new ArgumentException( "The node with the XPath: " + sXpath + " not found" );
 
-                // Elements have their content replaced. For other node types the value is appended
-                // as a child.
+                // Elements have their content replaced. For other node types, such as attributes
+                // and text nodes, the value is replaced.
                 SetStringValue( node, sValue );
             }
         }
@@ -2314,7 +2315,7 @@ namespace Zalverex.QClick.Logging.Configuration
 
         /// <summary>
         /// Set the value of a string array (each string is written to an XmlElement value_name) at the XPath.
-        /// All old "value" elements are deleted.
+        /// All old value_name elements are deleted.
         /// </summary>
         /// <param name="sXPathArrayXmlElement">The XPath to the parent element of the value elements</param>
         /// <param name="sValueName">The name of the element containing each item of the string array</param>
@@ -2327,8 +2328,8 @@ namespace Zalverex.QClick.Logging.Configuration
                 if ( parent == null )
                     throw new ArgumentException( "XML Element with the specified path not found", sXPathArrayXmlElement );
 
-                // delete all existing "value" elements
-                foreach ( XmlNode deletenode in parent.SelectNodes( "value" ) )
+                // delete all existing value elements
+                foreach ( XmlNode deletenode in parent.SelectNodes( sValueName ) )
                 {
                     parent.RemoveChild( deletenode );
                 }
@@ -2405,9 +2406,8 @@ namespace Zalverex.QClick.Logging.Configuration
                 }
                 else
                 {
-                    // Attributes and text nodes cannot hold children, so AppendChild throws
-                    // InvalidOperationException for them.
-                    node.AppendChild( CData( sValue ) );
+                    // Attributes and text nodes take the new value directly.
+                    node.Value = sValue;
                 }
             }
         }
