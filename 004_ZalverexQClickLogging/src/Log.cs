@@ -332,14 +332,14 @@ namespace Zalverex.QClick.Logging
 
 		public static int GetCategoryIndex(string sCategoryName)
 		{
-            // Only the argument is lower-cased, so a category whose stored name has capitals is
-            // never found here; AddCategory would then add a second one with that name.
+            // The argument is lower-cased and the comparison ignores case, so stored names with
+            // capitals are found too.
             sCategoryName = sCategoryName.ToLower();
 
 			int nCount = m_cats.Count;
 			for (int i=0; i<nCount; i++)
 			{
-                if (m_cats[i].CategoryName == sCategoryName)
+                if (string.Compare(m_cats[i].CategoryName, sCategoryName, true) == 0)
 				{
 					return i;
 				}
