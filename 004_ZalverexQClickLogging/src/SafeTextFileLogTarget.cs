@@ -224,16 +224,19 @@ namespace Zalverex.QClick.Logging
 
             // Set up the defaults
             //
+            string sDefaultLogDir = m_sLogDir;
             m_sLogDir =
                 cmap.GetString("log_directory", m_sLogDir);
 
-            // For web apps the directory is always taken as a virtual path, including the default
-            // from the constructor.
-            if (System.Web.HttpContext.Current != null)
+            // For web apps a configured directory is taken as a virtual path; the default
+            // from the constructor is already physical.
+            if (System.Web.HttpContext.Current != null && m_sLogDir != sDefaultLogDir)
                 m_sLogDir = System.Web.HttpContext.Current.Server.MapPath(m_sLogDir);
 
             m_sLogFileNameBase =
                 cmap.GetString("log_file_name_base", m_sLogFileNameBase);
+
+            CreateMutex(m_sLogFileNameBase);
 
             string sExt =
                 cmap.GetString("log_file_extension", m_sFileExt);
