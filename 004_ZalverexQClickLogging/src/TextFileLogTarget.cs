@@ -237,9 +237,9 @@ namespace Zalverex.QClick.Logging
 
                 m_sLogDir = di.FullName;
             }
-            // In a web app the directory is always passed through MapPath, including one already
-            // expanded from an environment variable.
-            if (HttpContext.Current != null)
+            // In a web app the directory is passed through MapPath unless it is already a physical
+            // path, such as one expanded from an environment variable.
+            if (HttpContext.Current != null && !(Path.IsPathRooted(m_sLogDir) && !m_sLogDir.StartsWith("/")))
             {
                 m_sLogDir = HttpContext.Current.Server.MapPath(m_sLogDir);
             }
