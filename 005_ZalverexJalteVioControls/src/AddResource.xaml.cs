@@ -116,8 +116,11 @@ namespace Zalverex.JalteVio.Controls {
                 root.AppendChild(el);
                 _xmlDoc.Save(xmlFile);
 
-            } catch (Exception) { }
-            // The dialog closes on every path, and errors from copying or saving show no message.
+            } catch (Exception ex) {
+                QMessageBox.Show(ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            // The dialog closes once the entry is saved; errors from copying or saving are shown and keep it open.
             this.Close();
         }
 
