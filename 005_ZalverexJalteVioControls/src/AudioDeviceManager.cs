@@ -245,14 +245,14 @@ namespace Zalverex.JalteVio.Controls
 
         public static void GetLanguageType()
         {
-            // Only these five cultures change languageType; Ukrainian is never detected here, and
+            // Only these six languages change languageType, and
             // any other culture leaves the previous value (0, Chinese, if never set), so call this
             // before reading languageType.
             if (Thread.CurrentThread.CurrentCulture.Name == "zh-CN")
             {
                 languageType = (int)SystemLanguageType.SLT_ZH_CN;
             }
-            else if (Thread.CurrentThread.CurrentCulture.Name == "en-US")
+            else if (Thread.CurrentThread.CurrentCulture.Name.StartsWith("en"))
             {
                 languageType = (int)SystemLanguageType.SLT_EN_US;
             }
@@ -267,6 +267,10 @@ namespace Zalverex.JalteVio.Controls
             else if (Thread.CurrentThread.CurrentCulture.Name.StartsWith("ru"))
             {
                 languageType = (int)SystemLanguageType.SLT_RU;
+            }
+            else if (Thread.CurrentThread.CurrentCulture.Name.StartsWith("uk"))
+            {
+                languageType = (int)SystemLanguageType.SLT_UK;
             }
         }
 
