@@ -249,8 +249,8 @@ namespace Zalverex.JalteVio.Controls
 
         /// <summary>
         /// The format is chosen by the file extension, case-insensitively; an unknown extension
-        /// writes nothing, and any exception is swallowed, so the caller cannot tell if the save
-        /// failed.
+        /// writes nothing, and any exception is passed on to the caller, so a failed save is
+        /// visible there.
         /// </summary>
         public static void SaveAs(QCanvas diagram, string fileName)
         {
@@ -308,6 +308,7 @@ namespace Zalverex.JalteVio.Controls
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

@@ -498,9 +498,18 @@ namespace Zalverex.QCamera.Main.Controls
             // expected to include its leading dot. With prefix "A", the resulting file name is
             // "<folder>\A202401010130000000.Png".
             string fileName = string.Format(autoScreenSavePath + "\\{0}{1}" + imageType, imagePrefix, DateTime.Now.ToString("yyyyMMddhhmmssffff"));
-            Zalverex.JalteVio.Controls.Common.SaveAs((Application.Current.MainWindow as MainWindow).diagram,
-                      fileName
-                      );
+            try
+            {
+                Zalverex.JalteVio.Controls.Common.SaveAs((Application.Current.MainWindow as MainWindow).diagram,
+                          fileName
+                          );
+            }
+            catch (Exception ex)
+            {
+                Zalverex.JalteVio.UI.MessageBox.Show(ex.Message, ResService.GetString("WARNING"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                StopAutoScreen();
+                return;
+            }
             AnimationAdorner adorner = new AnimationAdorner((Application.Current.MainWindow as MainWindow).diagram,
                 fileName
                 );
