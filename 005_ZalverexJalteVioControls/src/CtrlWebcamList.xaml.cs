@@ -64,9 +64,13 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         public void UpdateVideo()
         {
-            // Detaches the current device first, then assigns the selected one again and starts
-            // playback.
+            // Detaches the current device first, then, if one is selected, assigns it again and
+            // starts playback.
             this.videoElement.SetNull();
+            if (cbxWebcamDevices.SelectedIndex < 0)
+            {
+                return;
+            }
             this.videoElement.VideoCaptureDevice = (DirectShowLib.DsDevice)cbxWebcamDevices.Items[cbxWebcamDevices.SelectedIndex];
             this.videoElement.Play();
            
