@@ -79,9 +79,16 @@ namespace Zalverex.JalteVio.Controls
                         }
                         else if (type == PropertyType.objObject || type == PropertyType.penObject)
                         {
-                            // Forwards only to pen; while an ObjProperty that is not a PenProperty
-                            // is bound, pen may be null or refer to an earlier pen.
-                            pen.Raise(value.ToString(), PropertyType.penColor);
+                            // Forwards to pen when the pen is the bound object, otherwise to the
+                            // bound ObjProperty.
+                            if (objPro == null || (object)objPro == pen)
+                            {
+                                pen.Raise(value.ToString(), PropertyType.penColor);
+                            }
+                            else
+                            {
+                                objPro.Raise(value.ToString(), PropertyType.penColor);
+                            }
                         }
                     };
                 }
