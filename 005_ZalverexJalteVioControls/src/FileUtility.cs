@@ -74,7 +74,7 @@ namespace Zalverex.JalteVio.Controls
         private static string targetFolderPath = AppDomain.CurrentDomain.BaseDirectory + @"Demo_Material\ZalverexBoardFile";
 
         #region 根据文件内容获取文件类型
-        private static List<string> IMAGE_EXTENSIONS = new List<string> { ".GIF", ".PNG", ".BMP", ".TIFF", ".WMF", ".EMP", ".ICO", ".JPG", ".JPEG" };
+        private static List<string> IMAGE_EXTENSIONS = new List<string> { ".GIF", ".PNG", ".BMP", ".TIFF", ".WMF", ".EMF", ".ICO", ".JPG", ".JPEG" };
         private static List<string> VIDEO_EXTENSION = new List<string> { ".MP4", ".AVI", ".RMVB", ".FLV", ".SWF", ".RM", ".WMV" };
         private static List<string> AUDIO_EXTENSION = new List<string> { ".MP3", ".WMA", ".WAV", ".MID" ,".MIDI"};
         /// <summary>
