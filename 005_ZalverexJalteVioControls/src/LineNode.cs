@@ -248,7 +248,7 @@ namespace Zalverex.JalteVio.Controls
             if (bounds.Height < PenWidth+7)
                 SetBounds(new Rect(origin, new Size(bounds.Width, PenWidth + 7)), false, false); 
             if (bounds.Width < PenWidth + 7)
-                SetBounds(new Rect(origin, new Size(bounds.Width + 7 , PenWidth)), false, false);
+                SetBounds(new Rect(origin, new Size(PenWidth + 7, GetBounds().Height)), false, false);
         }
 
         private string GetPenPath()
@@ -310,9 +310,18 @@ namespace Zalverex.JalteVio.Controls
             PenColor = context.ReadColor("PenColor", xmlElement);
             PenWidth = context.ReadDouble("PenWidth", xmlElement);
             string pp = context.ReadString("PenPath", xmlElement);
-            // Only PenStroke is restored from the file; PenStrokeOrigin and OrginStroke are not
-            // set.
+            // PenStroke is restored from the file and PenStrokeOrigin is rebuilt from it and the
+            // node position; OrginStroke is not set.
             UpdateStroke(pp);
+            if (PenStroke != null)
+            {
+                Stroke restored = PenStroke.Clone();
+                for (int i = 0; i < restored.StylusPoints.Count; i++)
+                {
+                    restored.StylusPoints[i] = new StylusPoint(PenStroke.StylusPoints[i].X + GetBounds().X, PenStroke.StylusPoints[i].Y + GetBounds().Y);
+                }
+                _penStrokeOrigin = restored;
+            }
         }
 
 
@@ -347,6 +356,9 @@ namespace Zalverex.JalteVio.Controls
 
                 if (!_origWidth.HasValue)
                     _origWidth = GetWidth();
+
+                if (OrginStroke == null)
+                    OrginStroke = PenStroke.Clone();
             }
         }
 
@@ -358,9 +370,9 @@ namespace Zalverex.JalteVio.Controls
             {
                 for (int i = 0; i < PenStrokeOrigin.StylusPoints.Count; i++)
                 {
-                    // Writes the scale into the diagram-space points so hit testing and erasing
+                    // Writes the resized points back into diagram space so hit testing and erasing
                     // match the resized line.
-                    PenStrokeOrigin.StylusPoints[i] = new StylusPoint(PenStrokeOrigin.StylusPoints[i].X * _scalex, PenStrokeOrigin.StylusPoints[i].Y * _scaley);
+                    PenStrokeOrigin.StylusPoints[i] = new StylusPoint(PenStroke.StylusPoints[i].X + GetBounds().X, PenStroke.StylusPoints[i].Y + GetBounds().Y);
                 }
  
                 _orgiscaley = _scaley;
