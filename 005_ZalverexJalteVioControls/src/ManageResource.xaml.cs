@@ -225,7 +225,16 @@ namespace Zalverex.JalteVio.Controls
                         }
                         catch
                         {
+                            QMessageBox.Show("Rename failed",
+                             "Warning",
+                             MessageBoxButton.OK,
+                             MessageBoxImage.Warning);
 
+                            if (CategoryChanged != null)
+                            {
+                                CategoryChanged(this, EventArgs.Empty);
+                            }
+                            return;
                         }
                     }
                 }
