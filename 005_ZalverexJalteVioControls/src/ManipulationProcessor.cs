@@ -54,6 +54,8 @@ namespace Zalverex.JalteVio.Controls
             if (it != null)
             {
                 it.RemoveManipulation(id);
+                if (!it.Ids.Any())
+                    items.Remove(it);
             }
         }
 
