@@ -49,23 +49,6 @@ namespace Zalverex.JalteVio.Controls
         private void Hs_MouseDown(object sender, MouseButtonEventArgs e)
         {
             this.IsMouseDownHs = true;
-            // The x position is limited to 0..165, the width of the luminance strip, and then
-            // moved into 35..120 by subtracting 60 or adding 90; for example 20 becomes 110 and
-            // 150 becomes 90.
-            double left = Math.Max(0, Math.Min(165, Mouse.GetPosition(this.HsCanvas).X));
-            if (left >= 120)
-            {
-                left = Math.Max(0, Math.Min(left, left - 60));
-            }
-            else if (left < 35)
-            {
-                left += 90;
-            }
-            this.LPicker.SetValue(Canvas.LeftProperty, left);
-            LuminanceSlider.Value = left * 100 / 165;
-            this._lValue = Math.Min(1, Math.Max(0, left / 165));
-            // HsSetter reads the mouse position again itself, so the clamped left value above only
-            // affects the luminance, not the hue and saturation.
             this.HsSetter();
             this.UpdatePreview();
         }
