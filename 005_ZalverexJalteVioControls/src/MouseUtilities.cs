@@ -32,7 +32,8 @@ namespace Zalverex.JalteVio.Controls
             // element-relative. For example, cursor (300,200) with origin (100,50) gives
             // (200,150).
             Point relativePoint = relativeTo.TransformToAncestor(presentationSource.RootVisual).Transform(new Point(0, 0));
-            return new Point(mouse.X - relativePoint.X, mouse.Y - relativePoint.Y);
+            Point mousePoint = presentationSource.CompositionTarget.TransformFromDevice.Transform(new Point(mouse.X, mouse.Y));
+            return new Point(mousePoint.X - relativePoint.X, mousePoint.Y - relativePoint.Y);
         }
     }
 }
