@@ -113,12 +113,14 @@ namespace MyWPFMediaPlayer.Directshow
 
             Dispatcher.BeginInvoke(new Action(() => {
                 // The device is looked up and a size is chosen only while DeviceInited is false.
-                // After a successful lookup, later calls skip straight to InitCamera.
+                // After a successful lookup, later calls skip the lookup, and InitCamera runs only
+                // when no graph is built yet.
                 if (DeviceInited || InitDevice())
                 {
-                    InitCamera();
+                    if (mediaControl == null)
+                        InitCamera();
 
-                    if (this.MediaOpenEvent != null)
+                    if (mediaControl != null && this.MediaOpenEvent != null)
                     {
                         this.MediaOpenEvent();
                     }
@@ -334,6 +336,35 @@ namespace MyWPFMediaPlayer.Directshow
             }
             catch (Exception ex)
             {
+                // A graph that could not be built is released so a later Play starts from scratch.
+                mediaControl = null;
+                if (customizedAlloc != null)
+                {
+                    customizedAlloc.OnSurfaceReady -= CustomizedAlloc_OnSurfaceReady;
+                    customizedAlloc.NewAllocatorFrame -= CustomizedAlloc_NewAllocatorFrame;
+                    customizedAlloc.Dispose();
+                    customizedAlloc = null;
+                }
+                if (rotEntry != null)
+                {
+                    rotEntry.Dispose();
+                    rotEntry = null;
+                }
+                if (vmr9Filter != null)
+                {
+                    Marshal.ReleaseComObject(vmr9Filter);
+                    vmr9Filter = null;
+                }
+                if (captureDevice != null)
+                {
+                    Marshal.ReleaseComObject(captureDevice);
+                    captureDevice = null;
+                }
+                if (filterGraph != null)
+                {
+                    Marshal.ReleaseComObject(filterGraph);
+                    filterGraph = null;
+                }
             }
         }
 
@@ -388,6 +419,7 @@ namespace MyWPFMediaPlayer.Directshow
                 if (filterGraph != null)
                 {
                     Marshal.ReleaseComObject(filterGraph);
+                    mediaControl = null;
                 }
                 // After this the worker dispatcher stops, and later queued Play, Stop or Close
                 // actions do not run.
