@@ -46,7 +46,7 @@ namespace Zalverex.JalteVio.Controls
             set
             {
                 this.SetValue(TransparencyProperty, value);
-                sendOpacity = value;
+                sendOpacity = value / 100;
                 // Raising the event from the setter means each slider move is pushed straight to
                 // the bound page or node.
                 if (OpacityAction != null)
