@@ -126,7 +126,7 @@ namespace Zalverex.JalteVio.Controls
         public PenNode(Stroke stroke)
         {
             PenStrokeOrigin = stroke;
-            OrginStroke = stroke;
+            OrginStroke = stroke.Clone();
         }
         /// <summary>
         /// test method
@@ -139,6 +139,7 @@ namespace Zalverex.JalteVio.Controls
             PenWidth = penwidth;
             this._penColor = pencolor;
             PenStrokeOrigin = stroke;
+            OrginStroke = stroke.Clone();
         }
         #endregion
 
@@ -163,8 +164,8 @@ namespace Zalverex.JalteVio.Controls
             if (isRuler)
             {
 
-                // The ruler captures the mouse for the whole stroke. CompleteCreate releases the
-                // capture, but only when snapping is still on.
+                // The ruler captures the mouse while the stroke snaps to it. CompleteCreate releases
+                // the capture, or it is released here when snapping is turned off.
                 rulerNode.CaptureMouse();
 
                 // The angle is stored here so that every later projection in this stroke uses the
@@ -177,6 +178,7 @@ namespace Zalverex.JalteVio.Controls
                 if (!IsOnRulerPoints(org))
                 {
                     isRuler = false;
+                    rulerNode.ReleaseMouseCapture();
                     org = originP;
                 }
             }
@@ -371,12 +373,14 @@ namespace Zalverex.JalteVio.Controls
             if ((ist.AdjustmentHandle >= 0) && (ist.AdjustmentHandle <= 3))
             {
                 //此结果直接影响鼠标缩放后笔迹大小
+                Rect bounds = GetBounds();
                 for (int i = 0; i < PenStrokeOrigin.StylusPoints.Count; i++)
                 {
-                    // Scales the canvas points by the factor from the original size. Scaling about
-                    // the canvas origin moves the stroke as well as resizing it.
+                    // Rebuilds the canvas points from the scaled relative points and the node
+                    // bounds, so the stroke stays where it is drawn.
+                    Point newp = RotatePointAt(new Point(PenStroke.StylusPoints[i].X + bounds.X, PenStroke.StylusPoints[i].Y + bounds.Y), GetCenter(), RotationAngle);
                     PenStrokeOrigin.StylusPoints[i] =
-                        new StylusPoint(PenStrokeOrigin.StylusPoints[i].X * _scalex, PenStrokeOrigin.StylusPoints[i].Y * _scaley);
+                        new StylusPoint(newp.X, newp.Y);
                 }
                 _orgiscaley = _scaley;
                 _orgiscalex = _scalex;
@@ -398,8 +402,8 @@ namespace Zalverex.JalteVio.Controls
                     {
                          angle = RotationAngle;
                     }
-                    matrix.Rotate(angle);
-                    Point newp = matrix.Transform(new Point(PenStrokeOrigin.StylusPoints[j].X, PenStrokeOrigin.StylusPoints[j].Y));
+                    matrix.RotateAt(angle, GetCenter().X, GetCenter().Y);
+                    Point newp = matrix.Transform(new Point(PenStroke.StylusPoints[j].X + GetBounds().X, PenStroke.StylusPoints[j].Y + GetBounds().Y));
                     PenStrokeOrigin.StylusPoints[j] = new StylusPoint(newp.X, newp.Y);
                     Debug(string.Format("RotateAngle:{0}",RotationAngle));
                 }
@@ -548,9 +552,24 @@ namespace Zalverex.JalteVio.Controls
             PenColor = context.ReadColor("PenColor", xmlElement);
             PenWidth = context.ReadDouble("PenWidth", xmlElement);
             string data = context.ReadString("PenPath", xmlElement);
-            // Only PenStroke is restored here. PenStrokeOrigin stays unset, so a loaded node's hit
-            // tests depend on it being set elsewhere.
+            // PenStroke is restored from the saved relative points, and the canvas-space strokes
+            // are rebuilt from it and the node bounds.
             UpdateStroke(data);
+            if (PenStroke != null)
+            {
+                Rect bounds = GetBounds();
+                StylusPointCollection canvasPoints = new StylusPointCollection();
+                StylusPointCollection rotatedPoints = new StylusPointCollection();
+                foreach (StylusPoint item in PenStroke.StylusPoints)
+                {
+                    Point p = new Point(item.X + bounds.X, item.Y + bounds.Y);
+                    canvasPoints.Add(new StylusPoint(p.X, p.Y));
+                    Point r = RotatePointAt(p, GetCenter(), RotationAngle);
+                    rotatedPoints.Add(new StylusPoint(r.X, r.Y));
+                }
+                OrginStroke = new Stroke(canvasPoints);
+                _penStrokeOrigin = new Stroke(rotatedPoints);
+            }
             // PenOpacity is read-only and only mirrors Opacity, so loading writes to Opacity
             // directly.
             Opacity = context.ReadDouble("PenOpacity", xmlElement);
@@ -618,10 +637,9 @@ namespace Zalverex.JalteVio.Controls
             // tangent division below from ever running at a zero tangent.
             double radian = (angle * Math.PI) / 180;
             // This is the angle of the touch point as seen from the ruler's first edge point.
-            // Screen Y grows downward, so the Y difference is taken as start minus current. When
-            // both X values are equal the division gives an infinity or NaN, and Atan of that is
-            // ±π/2 or NaN.
-            double gamma = Math.Atan((startP.Y - currentP.Y) / (currentP.X - startP.X));
+            // Screen Y grows downward, so the Y difference is taken as start minus current. Atan2
+            // keeps the quadrant of the touch point.
+            double gamma = Math.Atan2(startP.Y - currentP.Y, currentP.X - startP.X);
             Point endP;
             endP = new Point();
             if (angle == 0 || angle == 180)
