@@ -316,6 +316,13 @@ namespace Zalverex.JalteVio.Controls
 
         private void InitMediaPlayer()
         {
+            if (_mediaPlayer != null)
+            {
+                _mediaPlayer.MediaFailed -= _mediaPlayer_MediaFailed;
+                _mediaPlayer.MediaEnded -= _mediaPlayer_MediaEnded;
+                _mediaPlayer.MediaOpened -= _mediaPlayer_MediaOpened;
+                _mediaPlayer.Close();
+            }
             _mediaPlayer = new MediaPlayer();
             _mediaPlayer.MediaFailed += new EventHandler<ExceptionEventArgs>(_mediaPlayer_MediaFailed);
             _mediaPlayer.MediaEnded += new EventHandler(_mediaPlayer_MediaEnded);
@@ -362,11 +369,11 @@ namespace Zalverex.JalteVio.Controls
             {
                 _mediaPlayer.Close();
             }
-            // The path must be absolute; a relative path makes this constructor throw before the
-            // try block.
-            Uri uri = new Uri(MediaSource, UriKind.Absolute);
+            // The path must be absolute; a relative path makes the Uri constructor throw, which is
+            // reported through MediaFailed.
             try
             {
+                Uri uri = new Uri(MediaSource, UriKind.Absolute);
                 // Open is asynchronous; load errors usually arrive later through MediaFailed
                 // rather than as an exception here.
                 _mediaPlayer.Open(uri);
