@@ -49,6 +49,11 @@ namespace Zalverex.JalteVio.Controls
 
         public QCarGaugesNode()
         {
+            InitParts();
+        }
+
+        private void InitParts()
+        {
             // Each lookup must find its part by name, or the next dereference throws. Renaming a
             // part in the template breaks the node here.
             speedSlider = this.FindFirstVisualChild<Slider>("SpeedSlider");//查找控件
@@ -128,6 +133,10 @@ namespace Zalverex.JalteVio.Controls
         public QCarGaugesNode(QCarGaugesNode prototype)
             : base(prototype)
         {
+            InitParts();
+            speedSlider.Value = prototype.speedSlider.Value;
+            fuelSlider.Value = prototype.fuelSlider.Value;
+            oilSlider.Value = prototype.oilSlider.Value;
             this.Value = prototype.Value;
         }
 
