@@ -87,6 +87,11 @@ namespace Zalverex.JalteVio.Controls
         public QEqualizerNode(QEqualizerNode prototype)
             : base(prototype)
         {
+            pointerScale = this.FindFirstVisualChild<OvalScale>("pointerScale");
+            FuelScale = this.FindFirstVisualChild<OvalScale>("ovalScale");
+            miniPointer = pointerScale.Pointers[0];
+            onOffPointer = FuelScale.Pointers[0];
+            FuelScale.QueryLabelValue += FuelScale_QueryLabelValue;
             this.Value = prototype.Value;
         }
 
@@ -110,6 +115,7 @@ namespace Zalverex.JalteVio.Controls
             base.LoadFromXml(xmlElement, context);
             onOffPointer.Value = context.ReadDouble( "onOffPointerValue", xmlElement);
             miniPointer.Value = context.ReadDouble( "miniPointerValue", xmlElement);
+            Value = context.ReadDouble("Value", xmlElement);
         }
 
         /* Item States */
