@@ -51,6 +51,11 @@ namespace Zalverex.JalteVio.Controls
 
         public QFunctionsNode()
         {
+            InitParts();
+        }
+
+        private void InitParts()
+        {
             ovalGauge = this.FindFirstVisualChild<OvalGauge>("gauge");
             FuelScale = ovalGauge.Items[0] as OvalScale;//通过外壳拿到刻度
             pointer = FuelScale.Pointers[0];//通过刻度拿到的指针
@@ -118,6 +123,7 @@ namespace Zalverex.JalteVio.Controls
         public QFunctionsNode(QFunctionsNode prototype)
             : base(prototype)
         {
+            InitParts();
             this.Value = prototype.Value;
         }
 
