@@ -462,14 +462,10 @@ namespace Zalverex.JalteVio.Controls
         #endregion
         void fWatcher_Created(object sender, FileSystemEventArgs e)
         {
-            // This runs on a watcher thread, yet it replaces allResources, which the UI thread
-            // also reads.
-            allResources.Clear();
-
+            // This runs on a watcher thread; allResources is replaced on the UI thread below.
             ArrayList tempResource = GetAllFilesByFolder(fWatcher.Path, "*.jpg|*.jpeg|*.png|*.gif|*.bmp" +
                                 "|" + "*.wav|*.mp3|*.wma" + "|" + "*.mp4|*.rmvb|*.mov" +
-                                "|*.swf", false);
-            allResources.AddRange(tempResource);
+                                "|*.swf", fWatcher.Path == FolderPath);
             //判断文件是否正在被使用，如果在被使用，读取此文件会出现异常
             while (!IsReady(e.FullPath))
             {
@@ -485,6 +481,8 @@ namespace Zalverex.JalteVio.Controls
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
                 new Action(() =>
                 {
+                    allResources.Clear();
+                    allResources.AddRange(tempResource);
                     pageCount = allResources.Count;
                     LoadResouces(0, allResources);
                 }));
