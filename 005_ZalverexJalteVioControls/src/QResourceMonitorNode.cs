@@ -59,6 +59,11 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         public QResourceMonitorNode() : base()
         {
+            InitializeMonitor();
+        }
+
+        private void InitializeMonitor()
+        {
             ramLabel1 = VisualTreeHelperExtension.FindFirstVisualChild<TextBlock>(this, "ramLabel1");
             ramLabel2 = VisualTreeHelperExtension.FindFirstVisualChild<TextBlock>(this, "ramLabel2");
 
@@ -143,6 +148,7 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         public QResourceMonitorNode(QResourceMonitorNode prototype) : base(prototype)
         {
+            InitializeMonitor();
             this.Value = prototype.Value;
         }
 
