@@ -78,9 +78,9 @@ namespace Zalverex.JalteVio.Controls
                     // TextPointer to the end of content in the RichTextBox.
                     _richTextBox.Document.ContentEnd
                 );
-                // ASCII keeps only 7-bit characters; any other character loads as '?'. A null
+                // UTF-8 keeps every character, and the plain text loader reads UTF-8. A null
                 // value throws from GetBytes.
-                using (MemoryStream ms = new MemoryStream(Encoding.ASCII.GetBytes(value)))
+                using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(value)))
                 {
                     textRange.Load(ms, DataFormats.Text);
                 }
