@@ -74,6 +74,9 @@ namespace Zalverex.JalteVio.Controls
         public QThermometerNode(QThermometerNode prototype)
             : base(prototype)
         {
+            linearGauge = VisualTreeHelperExtension.FindFirstVisualChild<LinearGauge>(this, "Gauges");
+            linearScale = linearGauge.Items[1] as LinearScale;
+            pointer = linearScale.Pointers[0];
             this.Value = prototype.Value;
         }
         #endregion
