@@ -65,7 +65,7 @@ namespace Zalverex.JalteVio.Controls
                 QImageNode node = new QImageNode(img.Source.ToString().Replace("file:///", "").Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar));
                 double newWidth, newHeight;
                 Common.SetRect(img.Source.Width, img.Source.Height, out newWidth, out newHeight);
-                node.SetBounds(new Rect(dropPoint.X, dropPoint.Y, 100, 100), false, false);
+                node.SetBounds(new Rect(dropPoint.X, dropPoint.Y, newWidth, newHeight), false, false);
                 node.HandlesStyle = HandlesStyle.SolidHandles;
                 diagram.Nodes.Add(node);
             }
