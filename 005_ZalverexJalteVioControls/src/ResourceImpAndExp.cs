@@ -26,7 +26,7 @@ namespace Zalverex.JalteVio.Controls
         {
             this.categoryData = categoryData;
             this.zipPath = zipPath;
-            categoryList = ResourceCategory.LoadCategoryData();
+            categoryList = ResourceCategory.LoadAllCategoryData();
         }
         /// <summary>
         /// 用于资源包导出的构造函数(全部导出)
@@ -114,10 +114,9 @@ namespace Zalverex.JalteVio.Controls
 
             //更新完xml文件之后在进行界面的更新
             xd.Save(path);
-            // Reloads from the Id "2" branch only, so later path lookups fail for categories
-            // outside that branch.
+            // Reloads every category, so later path lookups also find the new folders.
             categoryList.Clear();
-            categoryList = ResourceCategory.LoadCategoryData();
+            categoryList = ResourceCategory.LoadAllCategoryData();
         }
 
         private void WriteIndex(XElement element, string folderPath)
