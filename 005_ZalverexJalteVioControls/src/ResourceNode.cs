@@ -348,7 +348,7 @@ namespace Zalverex.JalteVio.Controls
         public void initThreadFunction(object folder)
         {
             string strFolder = (string)folder;
-            InitFolderNodeDataSource(strFolder);
+            this.Dispatcher.Invoke(new Action(() => InitFolderNodeDataSource(strFolder)));
         }
     }
 }
