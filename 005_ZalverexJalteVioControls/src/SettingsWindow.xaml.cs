@@ -57,9 +57,11 @@ namespace Zalverex.JalteVio.Controls
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
             Settings s = Settings.Default;
-            // int.Parse throws on empty or non-numeric text, leaving the window open and nothing
-            // saved.
-            s.AutoSaveInterval = int.Parse(tbAutoSaveInterval.Text);
+            // Empty or non-numeric text leaves the window open and nothing saved.
+            int autoSaveInterval;
+            if (!int.TryParse(tbAutoSaveInterval.Text, out autoSaveInterval))
+                return;
+            s.AutoSaveInterval = autoSaveInterval;
             s.SaveBasename = tbFilenameBase.Text;
             s.SaveLocation = tbSaveLocation.Text;
             s.SaveFormat = cmbSaveFormat.SelectedValue.ToString();
