@@ -129,6 +129,14 @@ namespace Zalverex.JalteVio.Controls
                 }
                 StylusPointCollection stroke1 = new StylusPointCollection();
                 stroke1.Add(new StylusPoint(pointx - _originalStroke.GetBounds().X, pointy- _originalStroke.GetBounds().Y));
+                _penStroke.StylusPoints.Add(new StylusPoint(pointx, pointy));
+                for (int j = 0; j < _penStroke.StylusPoints.Count; j++)
+                {
+                    _penStroke.StylusPoints[j] = new StylusPoint(
+                        _originalStroke.StylusPoints[j].X - _originalStroke.GetBounds().X,
+                        _originalStroke.StylusPoints[j].Y - _originalStroke.GetBounds().Y
+                        );
+                }
 
                  _penStrokes.Add(new TextureStroke(stroke1, FillStrokeImage, PenWidth));              
             }
@@ -172,6 +180,14 @@ namespace Zalverex.JalteVio.Controls
                 }
                 StylusPointCollection stroke1 = new StylusPointCollection();
                 stroke1.Add(new StylusPoint(pointx - _originalStroke.GetBounds().X, pointy - _originalStroke.GetBounds().Y));
+                _penStroke.StylusPoints.Add(new StylusPoint(pointx, pointy));
+                for (int j = 0; j < _penStroke.StylusPoints.Count; j++)
+                {
+                    _penStroke.StylusPoints[j] = new StylusPoint(
+                        _originalStroke.StylusPoints[j].X - _originalStroke.GetBounds().X,
+                        _originalStroke.StylusPoints[j].Y - _originalStroke.GetBounds().Y
+                        );
+                }
                 _penStrokes.Add(new TextureStroke(stroke1, FillStrokeImage, PenWidth));
 
             }
