@@ -72,18 +72,17 @@ namespace Zalverex.JalteVio.Controls
 
         public Popup popup { get; set; }
 
-        private Color _FillColor;
         /// <summary>
         /// 颜色
         /// </summary>
         public Color FillColor { 
             get
             {
-                return _FillColor;
+                return (Color)GetValue(ValueProperty);
             }
             set
             {
-                _FillColor = value;
+                SetValue(ValueProperty, value);
             }
         }
 
