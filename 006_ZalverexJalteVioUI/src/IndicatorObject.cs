@@ -56,23 +56,23 @@ namespace Zalverex.JalteVio.UI
         {
             double x = Canvas.GetLeft(this) + offset.X;
             double y = Canvas.GetTop(this) + offset.Y;
-            // Edges are clamped to 0 and to rect.Right/Bottom; for example x 1900 with width 200
+            // Edges are clamped to 0 and to the virtual screen size in canvas units; for example x 1900 with width 200
             // on a 1920-wide screen becomes 1720.
             if (x < 0 || x == 0)
             {
                 x = 0;
             }
-            if (x + Width > rect.Right)
+            if (x + Width > rect.Width / canvasOwner.ScaleX)
             {
-                x = rect.Right - Width;
+                x = rect.Width / canvasOwner.ScaleX - Width;
             }
             if (y < 0 || y == 0)
             {
                 y = 0;
             }
-            if (y + Height > rect.Bottom)
+            if (y + Height > rect.Height / canvasOwner.ScaleY)
             {
-                y = rect.Bottom - Height;
+                y = rect.Height / canvasOwner.ScaleY - Height;
             }
             Canvas.SetLeft(this, x);
             Canvas.SetTop(this, y);
