@@ -141,7 +141,8 @@ namespace Zalverex.JalteVio.UI
 
         public void InitSliderValue(double w)
         {
-            this._slider.Value = w;
+            if (this._slider != null)
+                this._slider.Value = w;
         }
 
         /// <summary>
