@@ -277,9 +277,10 @@ namespace Zalverex.JalteVio.UI
             }
             else
             {
-                // The lower stop is this fixed threshold, not SliderMinValue. A value of 0.5 still
-                // steps down to -0.5 and then stops.
-                if (this.SliderValue <= 0.00001)
+                // The lower stop is SliderMinValue, or 0 while no minimum is set, checked before
+                // the step. With min 0, a value of 0.5 still steps down to -0.5 and then stops.
+                double min = this.SliderMinValue == double.MinValue ? 0.00001 : this.SliderMinValue;
+                if (this.SliderValue <= min)
                     return;
 
                 this.SliderValue--;
