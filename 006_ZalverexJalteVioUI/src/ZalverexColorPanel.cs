@@ -120,8 +120,8 @@ namespace Zalverex.JalteVio.UI
                 SelectedWidthChanged(this, new SelectedWidthEventArgs(selWidth, preWidth));
             }
 
-            // The slider must already exist; a width set before the template is applied makes
-            // _slider null here and throws.
+            // Before the template is applied there is no slider yet; OnApplyTemplate later sets it
+            // from SelectWidth.
             InitSliderValue(selWidth);
             // At 16 or more the ellipse border is shown instead of the line border; 15.9 still
             // shows the line.
@@ -251,6 +251,10 @@ namespace Zalverex.JalteVio.UI
         /// <param name="w">选中宽度属性</param>
         public void InitSliderValue(double w)
         {
+            if (_slider == null)
+            {
+                return;
+            }
             _slider.Value = w;
         }
         /// <summary>
@@ -267,8 +271,8 @@ namespace Zalverex.JalteVio.UI
             BrushPenType ptType = (BrushPenType)e.NewValue;
             if (ptType == BrushPenType.Normal)
             {
-                // This setter runs the width callback, which moves the slider too, so the panel's
-                // template must already be applied.
+                // This setter runs the width callback, which moves the slider too once the panel's
+                // template is applied.
                 objColorpanel.SelectWidth = 0.5;
             }
             else if (ptType == BrushPenType.Hightlight)
@@ -393,6 +397,12 @@ namespace Zalverex.JalteVio.UI
             {
                 return;
             }
+            else if (_slider.Value.ToString().Equals(value))
+            {
+                // The slider's own text comes back through TextChanged after
+                // _slider_ValueChanged; matching it stops the loop, also for a value such as "2.5".
+                return;
+            }
             else if (value.StartsWith("0"))
             {
                 _txt.Text = "";
@@ -415,13 +425,6 @@ namespace Zalverex.JalteVio.UI
                 }
                 else
                 {
-                    // The slider's own text comes back through TextChanged after
-                    // _slider_ValueChanged; matching it stops the loop.
-                    if (_slider.Value.ToString().Equals(value))
-                    {
-                        return;
-                    }
-
                     // Typed widths are capped at 60; for example "75" sets the slider to 60 and
                     // rewrites the box to "60".
                     if (double.Parse(value) > 60)
