@@ -12,8 +12,8 @@ namespace Zalverex.QCamera.Main
     public class AsyncObservableCollection<T> : System.Collections.ObjectModel.ObservableCollection<T>
     {
         /// <summary>
-        /// Captures the context of the constructing thread. If that context is null, any change
-        /// raised from another thread calls Post on null.
+        /// Captures the context of the constructing thread. If that context is null, changes
+        /// are raised on whichever thread makes them.
         /// </summary>
         private SynchronizationContext _synchronizationContext = SynchronizationContext.Current;
         public AsyncObservableCollection()
@@ -23,10 +23,10 @@ namespace Zalverex.QCamera.Main
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Notifications raised from the creator's context run inline. Any other context posts
-            // them to the creator, so a handler may see the collection after later changes have
-            // been made.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            // Notifications raised from the creator's context, or when it has none, run inline.
+            // Any other context posts them to the creator, so a handler may see the collection
+            // after later changes have been made.
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the CollectionChanged event on the current thread
                 RaiseCollectionChanged(e);
@@ -49,7 +49,7 @@ namespace Zalverex.QCamera.Main
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the PropertyChanged event on the current thread
                 RaisePropertyChanged(e);
