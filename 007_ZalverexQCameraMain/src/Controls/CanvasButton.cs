@@ -507,8 +507,8 @@ namespace Zalverex.QCamera.Main.Controls
         /// <summary>
         /// Animates the canvas scale from 0.1 to 1 on both axes. With no Duration set, WPF's
         /// one-second default applies, and SpeedRatio 3 makes it about a third of a second. It
-        /// needs the ScaleTransform set on the canvas in Loaded; otherwise the property path cannot
-        /// be resolved when the storyboard starts.
+        /// needs a ScaleTransform on the canvas, set in Loaded or installed here when missing;
+        /// otherwise the property path cannot be resolved when the storyboard starts.
         /// </summary>
         public void BeginAni()
         {
@@ -538,6 +538,11 @@ namespace Zalverex.QCamera.Main.Controls
             Storyboard.SetTarget(_animationY, _canvas);
             Storyboard.SetTargetProperty(_animationY, new PropertyPath("(UIElement.RenderTransform).(ScaleTransform.ScaleY)"));
             #endregion
+
+            if (!(_canvas.RenderTransform is ScaleTransform))
+            {
+                _canvas.RenderTransform = new ScaleTransform() { CenterX = 0, CenterY = ContentHeight };
+            }
 
             sb.Begin();
         }
