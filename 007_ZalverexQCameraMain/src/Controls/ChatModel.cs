@@ -146,14 +146,18 @@ namespace Zalverex.QCamera.Main.Controls
                 _cts = new CancellationTokenSource(timeout);
                 // 处理函数调用
                 // 请求联网工具调用
-                var result = _doubaoChat.SendRequest(_doubaoChat.GetCallWebSearchJsonString(call_id), _cts.Token)+"\r\n";
-
-                Application.Current.Dispatcher.Invoke(() =>
+                var token = _cts.Token;
+                Task.Run(() =>
                 {
-                    if (!string.IsNullOrEmpty(result))
+                    var result = _doubaoChat.SendRequest(_doubaoChat.GetCallWebSearchJsonString(call_id), token)+"\r\n";
+
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        AIResponse += result;
-                    }
+                        if (!string.IsNullOrEmpty(result))
+                        {
+                            AIResponse += result;
+                        }
+                    });
                 });
             };
         }
