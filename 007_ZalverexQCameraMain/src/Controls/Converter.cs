@@ -11,7 +11,7 @@ namespace Zalverex.QCamera.Main.Controls
     /// 颜色到颜色画刷转换器
     /// </summary>
     [ValueConversion(typeof(Color), typeof(SolidColorBrush))]
-    public class ColorToBrushConverter
+    public class ColorToBrushConverter : IValueConverter
     {
         #region IValueConverter Members
 
@@ -36,7 +36,7 @@ namespace Zalverex.QCamera.Main.Controls
     /// one.
     /// </summary>
     [ValueConversion(typeof(SolidColorBrush), typeof(Color))]
-    public class BrushToColorConverter
+    public class BrushToColorConverter : IValueConverter
     {
         #region IValueConverter Members
 
