@@ -32,6 +32,7 @@ namespace Zalverex.QCamera.Main.Controls
             set
             {
                 _initialPath = value;
+                OnInitialPathChanged();
             }
         }
 
@@ -386,7 +387,7 @@ namespace Zalverex.QCamera.Main.Controls
                     MessageBox.Show(this, "OCR recognition failed, error code:" + errString);
                     this.Cursor = Cursors.Arrow;
                 }));
-                this.Cursor = Cursors.Arrow;
+                this.Dispatcher.BeginInvoke((Action)(() => this.Cursor = Cursors.Arrow));
             });
         }
 
@@ -747,24 +748,23 @@ namespace Zalverex.QCamera.Main.Controls
         }
 
         /// <summary>
-        /// These handlers reload InputPicturePath, the picture passed in, not whatever is currently
-        /// shown in the path box.
+        /// These handlers reload the picture currently shown in the path box, when that file exists.
         /// </summary>
         private void rbtnOnline_Checked(object sender, RoutedEventArgs e)
         {
-            UpdatePicture(InputPicturePath);
+            if (File.Exists(txtInputPicPath?.Text)) UpdatePicture(txtInputPicPath.Text);
             btnRecog_Click(this, new RoutedEventArgs());
         }
 
         private void rbtnLocal_Checked(object sender, RoutedEventArgs e)
         {
-            UpdatePicture(InputPicturePath);
+            if (File.Exists(txtInputPicPath?.Text)) UpdatePicture(txtInputPicPath.Text);
             btnRecog_Click(this, new RoutedEventArgs());
         }
 
         private void rbtnOnline2_Checked(object sender, RoutedEventArgs e)
         {
-            UpdatePicture(InputPicturePath);
+            if (File.Exists(txtInputPicPath?.Text)) UpdatePicture(txtInputPicPath.Text);
             btnRecog_Click(this, new RoutedEventArgs());
         }
 
