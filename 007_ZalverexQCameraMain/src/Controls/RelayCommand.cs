@@ -66,16 +66,18 @@ namespace Zalverex.QCamera.Main.Controls
             else
             {
                 // 尝试类型转换
+                T converted;
                 try
                 {
-                    var converted = (T)Convert.ChangeType(parameter, typeof(T));
-                    _execute(converted);
+                    converted = (T)Convert.ChangeType(parameter, typeof(T));
                 }
                 catch
                 {
                     // 当转换失败时，执行默认操作
                     _execute(default);
+                    return;
                 }
+                _execute(converted);
             }
         }
         public event EventHandler CanExecuteChanged
