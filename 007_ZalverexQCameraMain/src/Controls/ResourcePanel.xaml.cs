@@ -68,7 +68,7 @@ namespace Zalverex.QCamera.Main.Controls
             try
             {
                 // An empty or missing root makes this throw. The method then returns with no
-                // handlers attached, and StartMonitor later fails on the same Path.
+                // handlers attached, and StartMonitor then leaves events off.
                 this._watcher.Path = InitMonitorDirectory;
             }
             catch (System.Exception ex)
@@ -99,6 +99,10 @@ namespace Zalverex.QCamera.Main.Controls
         {
             try
             {
+                if (String.IsNullOrEmpty(this._watcher.Path))
+                {
+                    return;
+                }
                 this._watcher.EnableRaisingEvents = true;
             }
             catch
@@ -155,7 +159,8 @@ namespace Zalverex.QCamera.Main.Controls
                             // A new video in a subfolder is shown only while the view is on the
                             // auto-capture folder, so videos in other subfolders appear only after
                             // that folder is reopened.
-                            if (ResourceCurrentDirectory.Equals(AutoCaptureDirectory, StringComparison.CurrentCultureIgnoreCase))       
+                            if (ResourceCurrentDirectory.Equals(AutoCaptureDirectory, StringComparison.CurrentCultureIgnoreCase) &&
+                                ResourceCurrentDirectory.Equals(parentFolder, StringComparison.CurrentCultureIgnoreCase))       
                             {
                                 ObservableCollection<ResourceNode> parentFolderItems = this.resListBox.ItemsSource as ObservableCollection<ResourceNode>;
                                 if (parentFolderItems != null)
