@@ -111,12 +111,13 @@ namespace Zalverex.QCamera.Main.Controls
         {
             // Only folders react to touch. Resources are inserted through double-click or the
             // context menu.
-            if (!(e.OriginalSource is ResourceNode))
+            FrameworkElement source = e.OriginalSource as FrameworkElement;
+            if (source == null || !(source.DataContext is ResourceNode))
             {
                 return;
             }
 
-            ResourceNode resourceNode = e.OriginalSource as ResourceNode;
+            ResourceNode resourceNode = source.DataContext as ResourceNode;
             if (resourceNode.RelNodeType == NodeType.Folder)
             {
                 // Both branches currently do the same thing, so the AutoCapturing value does not
@@ -160,14 +161,17 @@ namespace Zalverex.QCamera.Main.Controls
                     try
                     {
                         // GetSpecialResourceTypeNode returns null for unknown types, and that null
-                        // is still added. Only a thrown exception skips the file.
+                        // is not added. A thrown exception also skips the file.
                         resNode = GetSpecialResourceTypeNode(file);
                     }
                     catch
                     {
                         continue;
                     }
-                    _itemsource.Add(resNode);
+                    if (resNode != null)
+                    {
+                        _itemsource.Add(resNode);
+                    }
                 }
                 var dirs = Directory.GetDirectories(InitResourceDirectory);
                 foreach (var dir in dirs)
