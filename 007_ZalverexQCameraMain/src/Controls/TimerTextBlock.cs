@@ -110,6 +110,8 @@ namespace Zalverex.QCamera.Main.Controls
         {
 			// Elapsed seconds are the tick difference divided by the frequency, truncated. E.g.
 			// 25,000,000 ticks at 10,000,000 per second give 2.
+			if (clockFrequency == 0)
+				return;
 			long currentTickCount;
 			GetTick(out currentTickCount);
 			seconds = (int)((currentTickCount - firstTime) / clockFrequency);
