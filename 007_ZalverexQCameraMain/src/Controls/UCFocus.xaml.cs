@@ -138,12 +138,12 @@ namespace Zalverex.QCamera.Main.Controls
         }
 
         /// <summary>
-        /// Flips the mode based on focus.ChkAutoChecked as read in InitData, not on the toggle's
-        /// current state. Throws if InitData has not run, because focus is still null.
+        /// Flips the mode based on the toggle's current state. Expects InitData to have run
+        /// first, so that a device is set.
         /// </summary>
         public void CallFocusAction()
         {
-            if (focus.ChkAutoChecked)
+            if (tbtnFocusAuto.IsChecked == true)
             {
                 tbtnFocusAuto.IsChecked = false;
                 tbtnFocusAuto.Content = ResService.GetString("MANUAL");
