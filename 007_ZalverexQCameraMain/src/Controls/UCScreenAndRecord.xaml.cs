@@ -195,10 +195,9 @@ namespace Zalverex.QCamera.Main.Controls
             if (dialog != null)
                 dialog.Close();
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-            // Detaching tbtnDeviceRecord_Checked from Unchecked does not remove
-            // tbtnDeviceRecord_Unchecked, so that handler can still fire on the next line. The add
-            // that follows subscribes tbtnDeviceRecord_Unchecked once more.
-            mainWindow.tbtnDeviceRecord.Unchecked-= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Checked);
+            // tbtnDeviceRecord_Unchecked is detached while the toggle is cleared, so it does not
+            // fire on the next line. The add that follows subscribes it again.
+            mainWindow.tbtnDeviceRecord.Unchecked-= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
             mainWindow.tbtnDeviceRecord.IsChecked = false;
             mainWindow.tbtnDeviceRecord.Unchecked += new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
         }
@@ -214,7 +213,7 @@ namespace Zalverex.QCamera.Main.Controls
             if (dialog != null)
                 dialog.Close();
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-            mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Checked);
+            mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
             mainWindow.tbtnDeviceRecord.IsChecked = false;
             mainWindow.tbtnDeviceRecord.Unchecked += new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
         }
@@ -236,7 +235,7 @@ namespace Zalverex.QCamera.Main.Controls
                 ((MainWindow)Application.Current.MainWindow).sendMessageToCanvasButton(null);
 
                 MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-                mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Checked);
+                mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
                 mainWindow.tbtnDeviceRecord.IsChecked = false;
                 mainWindow.tbtnDeviceRecord.Unchecked += new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
 
@@ -280,7 +279,7 @@ namespace Zalverex.QCamera.Main.Controls
             ((MainWindow)Application.Current.MainWindow).sendMessageToCanvasButton(null);
 
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-            mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Checked);
+            mainWindow.tbtnDeviceRecord.Unchecked -= new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
             mainWindow.tbtnDeviceRecord.IsChecked = false;
             mainWindow.tbtnDeviceRecord.Unchecked += new RoutedEventHandler(mainWindow.tbtnDeviceRecord_Unchecked);
 
@@ -307,14 +306,12 @@ namespace Zalverex.QCamera.Main.Controls
                 return;
             }
 
-            // A dialog exists only if a Checked branch created one. If neither branch ran, dialog
-            // may be null here, or may still be the previous dialog.
-            dialog.BeforeClosed-=new Action(dialog_BeforeClosed);
-            dialog.Close();
-            // Video is stopped only while recording is active, which is isVideo == false. isVideo
-            // is restored to true first.
+            // The dialog is closed and video is stopped only while a device recording is active,
+            // which is isVideo == false. isVideo is restored to true first.
             if (!((MainWindow)Application.Current.MainWindow).isVideo)
             {
+                dialog.BeforeClosed-=new Action(dialog_BeforeClosed);
+                dialog.Close();
                 ((MainWindow)Application.Current.MainWindow).isVideo = true;
                 ((MainWindow)Application.Current.MainWindow).StopVideo();
             }
