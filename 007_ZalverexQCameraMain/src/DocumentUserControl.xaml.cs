@@ -36,20 +36,24 @@ namespace Zalverex.QCamera.Main
         }
 
         /// <summary>
-        /// The embedded window is taken to be whatever window is in the foreground one second after
-        /// launch. If no window is in the foreground, a zero handle is returned and W32Hwnd keeps
-        /// its previous value.
+        /// The embedded window is the main window of the launched process. If the process exits
+        /// without showing a window, a zero handle is returned and W32Hwnd keeps its previous value.
         /// </summary>
         protected override HandleRef BuildWindowCore(HandleRef hwndParent)
         {
 
             ParentHandle = hwndParent.Handle;                                 
-            System.Diagnostics.Process.Start(FileName);
-            // This gives the launched program time to show its window. If the program starts more
-            // slowly, the foreground window may belong to some other program.
-            System.Threading.Thread.Sleep(1000);
-
-            IntPtr hwnd = WindowInteropHelper.GetForegroundWindow();
+            System.Diagnostics.Process process = System.Diagnostics.Process.Start(FileName);
+            // This waits until the launched program shows its main window, or exits without one.
+            IntPtr hwnd = IntPtr.Zero;
+            while (process != null && !process.HasExited)
+            {
+                process.Refresh();
+                hwnd = process.MainWindowHandle;
+                if (hwnd != IntPtr.Zero)
+                    break;
+                System.Threading.Thread.Sleep(100);
+            }
             if (hwnd != IntPtr.Zero)
             {
                 int style = WindowInteropHelper.GetWindowLong(hwnd, -16);
