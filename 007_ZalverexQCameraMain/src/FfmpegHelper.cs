@@ -326,6 +326,8 @@ namespace Zalverex.QCamera.Main
 
         static Task _task = null;
 
+        static int convertExitCode = -1;
+
         /// <summary>
         /// 连接文件
         /// </summary>
@@ -400,8 +402,15 @@ namespace Zalverex.QCamera.Main
                     // This blocks the caller until joining finishes. The segments are deleted only
                     // after that, and they remain if an exception is thrown.
                     p.WaitForExit();
+                    int exitCode = p.ExitCode;
                     p.Close();
                     p.Dispose();
+
+                    if (exitCode != 0)
+                    {
+                        LogService.Info("合成文件失败，退出码：" + exitCode);
+                        return;
+                    }
 
                     //删除临时文件
                     string path = "";
@@ -451,6 +460,7 @@ namespace Zalverex.QCamera.Main
             p.BeginOutputReadLine();
 
             p.WaitForExit();
+            convertExitCode = p.ExitCode;
             p.Close();
             p.Dispose();
 
@@ -472,9 +482,9 @@ namespace Zalverex.QCamera.Main
             // 删除详细场景源文件
             try
             {
-                // The source is deleted once ffmpeg has exited, whatever its result, and deletion
+                // The source is deleted only when ffmpeg exited successfully, and deletion
                 // errors are swallowed.
-                if (File.Exists(strSrcAviPath))
+                if (convertExitCode == 0 && File.Exists(strSrcAviPath))
                 {
                     File.Delete(strSrcAviPath);
                 }
