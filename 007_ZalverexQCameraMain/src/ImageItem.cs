@@ -137,6 +137,7 @@ namespace Zalverex.QCamera.Main
             image.DecodePixelHeight = this.ImageHeight;
             // Path must be an absolute path or URI, or the Uri constructor throws.
             image.UriSource = new System.Uri(this.Path);
+            image.CacheOption = BitmapCacheOption.OnLoad;
 
             image.EndInit();
             // Freezing lets the bitmap be used from threads other than the one that made it.
