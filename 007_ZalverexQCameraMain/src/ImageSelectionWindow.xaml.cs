@@ -327,6 +327,7 @@ namespace Zalverex.QCamera.Main
                 // second get the same name, and FileMode.Create replaces the first file.
                 strPdfSavePath = Path.Combine(m_strDirTemp, "export" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf");
                     
+                btnExport.IsEnabled = false;
                 ShowWaitingWindow();
                 // _document and _stream are fields shared by beginWritePdf, addPicture and
                 // endWritePdf, so these must run in that order, for one export at a time.
@@ -334,11 +335,17 @@ namespace Zalverex.QCamera.Main
                     try
                     {
                         beginWritePdf(strPdfSavePath);
-                        foreach (var item in selectedFiles)
+                        try
                         {
-                            addPicture(item);
+                            foreach (var item in selectedFiles)
+                            {
+                                addPicture(item);
+                            }
                         }
-                        endWritePdf();
+                        finally
+                        {
+                            endWritePdf();
+                        }
                     }
                     catch(Exception ex)
                     {
@@ -356,6 +363,7 @@ namespace Zalverex.QCamera.Main
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             CloseWaitingWindow();
+                            btnExport.IsEnabled = true;
                             // Quotes keep a path with spaces intact in the /select argument.
                             System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + strPdfSavePath + "\"");
                         }));
@@ -618,8 +626,14 @@ namespace Zalverex.QCamera.Main
         private void endWritePdf()
         {
             // Close writes the end of the PDF before the file stream is released.
-            _document.Close();
-            _stream.Dispose();
+            try
+            {
+                _document.Close();
+            }
+            finally
+            {
+                _stream.Dispose();
+            }
         }
     }
 }
