@@ -2074,10 +2074,10 @@ namespace Zalverex.QCamera.Main
             tAni.From = leftToolbarPanel.Margin;
             tAni.To = new Thickness(-240, 1, 0, 1.5);
             tAni.Duration = new Duration(TimeSpan.FromMilliseconds(300));
-            leftToolbarPanel.BeginAnimation(FrameworkElement.MarginProperty, tAni);
-            // The handler is attached after BeginAnimation but before the 300 ms animation ends,
-            // so it still fires.
+            // The handler is attached before BeginAnimation, because the animation runs on a copy
+            // of the timeline.
             tAni.Completed += (sender, e) => { _adorner.SetOffsets(0, 100); };
+            leftToolbarPanel.BeginAnimation(FrameworkElement.MarginProperty, tAni);
         }
 
         public void VisibiliNavPanel()
@@ -2086,8 +2086,8 @@ namespace Zalverex.QCamera.Main
             tAni.From = leftToolbarPanel.Margin;
             tAni.To = new Thickness(0, 1, 0, 1.5);
             tAni.Duration = new Duration(TimeSpan.FromMilliseconds(300));
-            leftToolbarPanel.BeginAnimation(FrameworkElement.MarginProperty, tAni);
             tAni.Completed += (sender, e) => { _adorner.SetOffsets(200, 100); };
+            leftToolbarPanel.BeginAnimation(FrameworkElement.MarginProperty, tAni);
         }
 
         #endregion
@@ -2517,11 +2517,15 @@ namespace Zalverex.QCamera.Main
             catch
             {
                 (Application.Current.MainWindow as QCamera.Main.MainWindow).SetScreenCaptureButtonCheckedState(false);
-                // HasExited throws if Start never succeeded. That exception escapes this catch.
-                if (!ScreenProcess.HasExited)
+                // HasExited throws if Start never succeeded, so that case is ignored here.
+                try
                 {
-                    ScreenProcess.Kill();
+                    if (!ScreenProcess.HasExited)
+                    {
+                        ScreenProcess.Kill();
+                    }
                 }
+                catch { }
                 Zalverex.JalteVio.UI.MessageBox.Show("failed to start ScreenCapTool.exe", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
