@@ -38,7 +38,7 @@ namespace Zalverex.QCamera.Main
         {
             // The 32 subtracted matches the fixed height of the title bar row, so the video fills
             // exactly the remaining row.
-            videoNode.Bounds = new System.Windows.Rect(0, 0, e.NewSize.Width, e.NewSize.Height - 32);
+            videoNode.Bounds = new System.Windows.Rect(0, 0, e.NewSize.Width, System.Math.Max(0, e.NewSize.Height - 32));
         }
 
         private void MediaUserControl_Drop(object sender, DragEventArgs e)
