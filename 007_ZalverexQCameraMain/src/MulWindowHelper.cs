@@ -188,8 +188,15 @@ namespace Zalverex.QCamera.Main
                     int leftrow = -1;
                     foreach (UserControl item in maingrid.Children)
                     {
-                        // This only works when the DiagramPanel is enumerated before the other
-                        // right-hand panels, because leftrow is still -1 until it is found.
+                        if (item is DiagramPanel)
+                        {
+                            leftrow = (int)item.GetValue(Grid.RowProperty);
+                        }
+                    }
+                    foreach (UserControl item in maingrid.Children)
+                    {
+                        // leftrow is read from the DiagramPanel before this loop, so the order in
+                        // which the panels are enumerated does not matter.
                         if (item is DiagramPanel)
                         {
                             leftrow = (int)item.GetValue(Grid.RowProperty);
