@@ -32,7 +32,7 @@ namespace Zalverex.QCamera.Main
         public static async Task<MyHttpResponseResult> SendHttpGetRequest(string host, string path, string authorizationHeader = null)
         {
             MyHttpResponseResult result = new MyHttpResponseResult();
-            // A new HttpClient is created for every call and is never disposed.
+            // A new HttpClient is created for every call and is disposed when the request completes.
             HttpClient client = new HttpClient();
             // Only plain http is built; path must begin with a slash to form a valid URI.
             Uri requestUri = new Uri("http://" + host + path);
@@ -52,17 +52,23 @@ namespace Zalverex.QCamera.Main
             try
             {
                 #region 读取返回结果
-                HttpResponseMessage response = await client.SendAsync(httpRequestMessage);
-
-                // Non-success status codes are not treated as errors; the caller must check
-                // StatusCode. Error is set only when an exception occurs.
-                result.StatusCode = response.StatusCode;
-                result.Content = await response.Content.ReadAsStringAsync();
+                using (HttpResponseMessage response = await client.SendAsync(httpRequestMessage))
+                {
+                    // Non-success status codes are not treated as errors; the caller must check
+                    // StatusCode. Error is set only when an exception occurs.
+                    result.StatusCode = response.StatusCode;
+                    result.Content = await response.Content.ReadAsStringAsync();
+                }
                 #endregion
             }
             catch (Exception ex)
             {
                 result.Error = ex;
+            }
+            finally
+            {
+                httpRequestMessage.Dispose();
+                client.Dispose();
             }
 
             return result;
