@@ -29,8 +29,8 @@ namespace Zalverex.QCamera.Main
         public ICommand FiveStarCommand { get; private set; }
 
         /// <summary>
-        /// This constructor stores the control in _shapeUsercontrol_default, while every command
-        /// body reads _shapeUsercontrol.
+        /// This constructor stores the control in _shapeUsercontrol_default, so the commands only
+        /// set the pen type and leave the colour panel as it is.
         /// </summary>
         public ShapeViewModel(ShapeUserControl uc, QCanvas diagram)
         {
@@ -62,7 +62,7 @@ namespace Zalverex.QCamera.Main
                     qCanvas.PenType = PenType.Line;
                     // The line tool reads its saved values from PenBehavior. The closed shapes
                     // below read theirs from SimpleGraphBehavior.
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(PenBehavior.LastLineColor, PenBehavior.LastLineWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(PenBehavior.LastLineColor, PenBehavior.LastLineWidth);
                     
                 }), () =>
                 {
@@ -72,7 +72,7 @@ namespace Zalverex.QCamera.Main
                 this.TriangleCommand = new QRelayCommand(new Action(() =>
                 {
                     qCanvas.PenType = PenType.Triangle;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastTriangleColor, SimpleGraphBehavior.LastTriangleWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastTriangleColor, SimpleGraphBehavior.LastTriangleWidth);
                 }), () =>
                 {
                     return true;
@@ -83,7 +83,7 @@ namespace Zalverex.QCamera.Main
                     // The square button maps to PenType.Square and keeps its own saved color
                     // and width, separate from the other shapes.
                     qCanvas.PenType = PenType.Square;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastSquareColor, SimpleGraphBehavior.LastSquareWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastSquareColor, SimpleGraphBehavior.LastSquareWidth);
                 }), () =>
                 {
                     return true;
@@ -93,7 +93,7 @@ namespace Zalverex.QCamera.Main
                 {
                     // The circle button maps to PenType.Circle.
                     qCanvas.PenType = PenType.Circle;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastCircleColor, SimpleGraphBehavior.LastCircleWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastCircleColor, SimpleGraphBehavior.LastCircleWidth);
                 }), () =>
                 {
                     return true;
@@ -104,7 +104,7 @@ namespace Zalverex.QCamera.Main
                 this.Polygon5Command = new QRelayCommand(new Action(() =>
                 {
                     qCanvas.PenType = PenType.Pentagon;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastPentagonColor, SimpleGraphBehavior.LastPentagonWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastPentagonColor, SimpleGraphBehavior.LastPentagonWidth);
                 }), () =>
                 {
                     return true;
@@ -113,7 +113,7 @@ namespace Zalverex.QCamera.Main
                 this.Polygon6Command = new QRelayCommand(new Action(() =>
                 {
                     qCanvas.PenType = PenType.Hexagon;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastHexagonColor, SimpleGraphBehavior.LastHexagonWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastHexagonColor, SimpleGraphBehavior.LastHexagonWidth);
                 }), () =>
                 {
                     return true;
@@ -122,7 +122,7 @@ namespace Zalverex.QCamera.Main
                 this.FiveStarCommand = new QRelayCommand(new Action(() =>
                 {
                     qCanvas.PenType = PenType.FivePointedStar;
-                    _shapeUsercontrol.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastStarColor, SimpleGraphBehavior.LastStarWidth);
+                    _shapeUsercontrol?.ucShapeColor.SetColorAndWidth(SimpleGraphBehavior.LastStarColor, SimpleGraphBehavior.LastStarWidth);
                 }), () =>
                 {
                     return true;
