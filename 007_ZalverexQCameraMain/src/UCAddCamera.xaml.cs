@@ -229,6 +229,7 @@ namespace Zalverex.QCamera.Main
             }
             else
             {
+                flagConfig = false;
                 for (int i = 0; i < devices.Length; i++)
                 {
                     string pid_vid = string.Empty;
@@ -312,7 +313,7 @@ namespace Zalverex.QCamera.Main
                             if ((r.Width * r.Height) > maxScopeValue)
                             {
                                 maxScopeValue = r.Width * r.Height;
-                                maxScopeIndex = num;
+                                maxScopeIndex = index;
                             }
                         }
                         index++;
@@ -442,7 +443,7 @@ namespace Zalverex.QCamera.Main
                 wcDevice = (Application.Current.MainWindow as MainWindow).webCameraNode.Device;
             }
             DsDevice[] devices2 = CameraDeviceManager.GetAllAvailableCameraDevice(wcDevice).ToArray();
-            List<Resolution> list = JalteVio.Controls.CameraDeviceManager.GetInstance().GetAllAvailableResolution(devices2[cmbDevice.SelectedIndex]);
+            List<Resolution> list = JalteVio.Controls.CameraDeviceManager.GetInstance().GetAllAvailableResolution(cmbDevice.SelectedItem as DsDevice);
 
             //去除重复
             List<Resolution> listResolution = new List<Resolution>();
