@@ -137,7 +137,7 @@ namespace VolcEngine
 
                 // Keys are sorted for the canonical query. Action and Version overwrite any caller
                 // entries of the same name.
-                SortedDictionary<String, String> sortedQueryParams = new SortedDictionary<string, string>(queryList ?? new Dictionary<string, string>());
+                SortedDictionary<String, String> sortedQueryParams = new SortedDictionary<string, string>(queryList ?? new Dictionary<string, string>(), StringComparer.Ordinal);
                 sortedQueryParams["Action"] = action;
                 sortedQueryParams["Version"] = version;
 
