@@ -29,9 +29,11 @@ namespace VolcEngine
         public static void OCR_Recog(string strPicFilePath, Action<string> callback, Action<string> errorCallback)
         {
             // Runs on a thread-pool thread, so both callbacks fire off the UI thread and WPF
-            // callers must marshal. An exception thrown inside this task reaches neither callback.
+            // callers must marshal. An exception thrown inside this task is passed to errorCallback.
             Task.Run(async () =>
             {
+                try
+                {
                 FileInfo picFile = new FileInfo(strPicFilePath);
                 // JPEG is judged by file extension only, not by content.
                 bool bIsJpeg = picFile.Extension.Equals(".jpg", StringComparison.OrdinalIgnoreCase) || picFile.Extension.Equals(".jpeg", StringComparison.OrdinalIgnoreCase);
@@ -102,6 +104,11 @@ namespace VolcEngine
                     {
                         callback(strRes);
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    errorCallback?.Invoke(ex.Message);
                 }
 
             });
