@@ -34,8 +34,8 @@ namespace Zalverex.QCamera.Main.WindowUI
         }
 
         /// <summary>
-        /// While the button is down, each move replaces the canvas content with one rectangle from
-        /// the start point.
+        /// While the button is down, each move replaces the canvas content with one rectangle
+        /// between the start point and the pointer.
         /// </summary>
         private void CaptureWindow_PreviewMouseMove(object sender, MouseEventArgs e)
         {
@@ -53,15 +53,15 @@ namespace Zalverex.QCamera.Main.WindowUI
 
                 _opCanvas.Children.Clear();
                 _opCanvas.Children.Add(captureRect);
-                Canvas.SetLeft(captureRect, startX);
-                Canvas.SetTop(captureRect, startY);
+                Canvas.SetLeft(captureRect, Math.Min(startX, endX));
+                Canvas.SetTop(captureRect, Math.Min(startY, endY));
                 // Release is detected on the next move with the button up, not by a MouseUp
                 // handler. isCpaturing then blocks further selections.
                 if (e.LeftButton!=MouseButtonState.Pressed)
                 {
-                    // Signed width and height are kept to position the Cancel button.
-                    width = e.GetPosition(null).X - startX;
-                    height = e.GetPosition(null).Y - startY;
+                    // The size of the selection positions the Cancel button at its corner.
+                    width = Math.Abs(e.GetPosition(null).X - startX);
+                    height = Math.Abs(e.GetPosition(null).Y - startY);
                     isMouseDown = false;
                     isCpaturing = true;
 
