@@ -16,6 +16,7 @@ namespace Zalverex.QCamera.Main.WindowUI
       /// Duration restored on every loop restart; zero until the TimeSpan constructor sets it.
       /// </summary>
       TimeSpan _timespan = TimeSpan.Zero;
+      bool _stopRequested;
         public CountDownTimerUI()
         {
             InitializeComponent();
@@ -41,6 +42,7 @@ namespace Zalverex.QCamera.Main.WindowUI
         void CountDownTimerUI_Closed(object sender, EventArgs e)
         {
           // Stops the timer control when the window closes, so completion cannot fire after close.
+          _stopRequested = true;
           if (this.dctimer.IsStarted)
           {
             this.dctimer.IsStarted = false;
@@ -57,8 +59,9 @@ namespace Zalverex.QCamera.Main.WindowUI
         {
             // Listeners are told before the restart, so they may set IsLoop false or call Stop to
             // end the cycle.
+            _stopRequested = false;
             this.RaiseCountDownComplete();
-            if (IsLoop)
+            if (IsLoop && !_stopRequested)
             {
                 // The control has counted down to zero, so the original duration is reloaded
                 // before restarting.
@@ -103,6 +106,7 @@ namespace Zalverex.QCamera.Main.WindowUI
         }
         public void Stop()
         {
+            _stopRequested = true;
             dctimer.IsStarted = false;
         }
     }
