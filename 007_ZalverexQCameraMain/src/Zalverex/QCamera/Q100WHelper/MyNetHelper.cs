@@ -54,13 +54,13 @@ namespace Zalverex.QCamera.Q100WHelper
                                 {
                                     broadAddress += "255.";
                                 }
-                                else if (Convert.ToByte(strs[0]) == 0)
+                                else if (Convert.ToByte(strs[0]) == 0 && Convert.ToByte(smask[0]) == 255)
                                 {
                                     broadAddress += "0.";
                                 }
                                 else
                                 {
-                                    broadAddress += (Convert.ToByte(strs[0]) & Convert.ToByte(smask[0])).ToString();
+                                    broadAddress += (Convert.ToByte(strs[0]) | (~Convert.ToByte(smask[0]) & 0xFF)).ToString();
                                     broadAddress += ".";
                                 }
                                 //2.
@@ -68,13 +68,13 @@ namespace Zalverex.QCamera.Q100WHelper
                                 {
                                     broadAddress += "255.";
                                 }
-                                else if (Convert.ToByte(strs[1]) == 0)
+                                else if (Convert.ToByte(strs[1]) == 0 && Convert.ToByte(smask[1]) == 255)
                                 {
                                     broadAddress += "0.";
                                 }
                                 else
                                 {
-                                    broadAddress += (Convert.ToByte(strs[1]) & Convert.ToByte(smask[1])).ToString();
+                                    broadAddress += (Convert.ToByte(strs[1]) | (~Convert.ToByte(smask[1]) & 0xFF)).ToString();
                                     broadAddress += ".";
                                 }
                                 //3.
@@ -82,13 +82,13 @@ namespace Zalverex.QCamera.Q100WHelper
                                 {
                                     broadAddress += "255.";
                                 }
-                                else if (Convert.ToByte(strs[2]) == 0)
+                                else if (Convert.ToByte(strs[2]) == 0 && Convert.ToByte(smask[2]) == 255)
                                 {
                                     broadAddress += "0.";
                                 }
                                 else
                                 {
-                                    broadAddress += (Convert.ToByte(strs[2]) & Convert.ToByte(smask[2])).ToString();
+                                    broadAddress += (Convert.ToByte(strs[2]) | (~Convert.ToByte(smask[2]) & 0xFF)).ToString();
                                     broadAddress += ".";
                                 }
                                 //4.
@@ -96,13 +96,13 @@ namespace Zalverex.QCamera.Q100WHelper
                                 {
                                     broadAddress += "255";
                                 }
-                                else if (Convert.ToByte(strs[3]) == 0)
+                                else if (Convert.ToByte(strs[3]) == 0 && Convert.ToByte(smask[3]) == 255)
                                 {
                                     broadAddress += "0";
                                 }
                                 else
                                 {
-                                    broadAddress += (Convert.ToByte(strs[3]) & Convert.ToByte(smask[3])).ToString();
+                                    broadAddress += (Convert.ToByte(strs[3]) | (~Convert.ToByte(smask[3]) & 0xFF)).ToString();
                                 }
 
                                 NetInterfaceInfo _info = new NetInterfaceInfo();
