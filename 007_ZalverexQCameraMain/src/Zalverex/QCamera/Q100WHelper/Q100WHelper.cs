@@ -149,6 +149,7 @@ namespace Zalverex.QCamera.Q100WHelper
                 // The socket binds an ephemeral port, so replies come back to the port that sent
                 // the probe.
                 searchClient = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+                UdpClient recvClient = searchClient;
                 _bStopReceive = false;
 
                 //new thread to receive
@@ -167,7 +168,7 @@ namespace Zalverex.QCamera.Q100WHelper
                             // Receive blocks. StopSearch ends it by closing the socket, which
                             // throws an exception that breaks the loop. The flag alone cannot wake
                             // the thread.
-                            byte[] receivedBytes = searchClient.Receive(ref remoteEndPoint);
+                            byte[] receivedBytes = recvClient.Receive(ref remoteEndPoint);
 
                             string responseData = Encoding.ASCII.GetString(receivedBytes);
                             if (!Parse(responseData))
