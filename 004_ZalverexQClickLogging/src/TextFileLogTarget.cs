@@ -245,6 +245,7 @@ namespace Zalverex.QClick.Logging
             }
 
             m_sLogFileNameBase = config.GetString("log_file_name_base", m_sLogFileNameBase);
+            CreateMutex(m_sLogFileNameBase);
 
             string sExt = config.GetString("log_file_extension", m_sFileExt);
             // An empty extension keeps the current one instead of producing a file with no
