@@ -191,6 +191,7 @@ namespace Zalverex.QClick.Logging
 			}
 			
 			m_sLogFileNameBase = cfg.GetString("log_file_name_base", m_sLogFileNameBase);
+			CreateMutex(m_sLogFileNameBase);
 			
 			string extension = cfg.GetString("log_file_extension", m_sFileExt);
 			// An empty extension keeps the current one instead of producing a lone ".".
