@@ -42,6 +42,19 @@ namespace QCamera.Tests
             Assert.Equal(1, r.Count);
         }
 
+        [Fact]
+        public void HandlerUnsubscribingItselfDoesNotStopDeliveryToOthers()
+        {
+            var messenger = new GeneralMessenger();
+            var other = new Receiver();
+            Action<string> once = null;
+            once = s => messenger.Unsubscribe("msg", once);
+            messenger.Subscribe("msg", once);
+            messenger.Subscribe("msg", new Action<string>(other.On));
+            messenger.Publish("msg", "a");
+            Assert.Equal(1, other.Count);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         static WeakReference SubscribeThrowaway(GeneralMessenger messenger)
         {
