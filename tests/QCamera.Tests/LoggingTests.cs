@@ -143,6 +143,19 @@ namespace QCamera.Tests
         }
 
         [Fact]
+        public void XmlConfigSettersReplaceTheOldValue()
+        {
+            string file = Path.Combine(dir, "settings.xml");
+            File.WriteAllText(file, "<configuration><pair id=\"mode\">fast</pair><point argument=\"1.5\">3.25</point></configuration>");
+
+            XmlConfig config = new XmlConfig(file);
+            config.SetNameValuePair("pair", "mode", "slow");
+            config.SetString("point/@argument", "2.5");
+            Assert.Equal("slow", config.GetNameValuePair("pair").Value);
+            Assert.Equal(2.5, config.GetFunctionPoint("point").Argument);
+        }
+
+        [Fact]
         public void XmlConfigMissingFileIsCreatedEmpty_BrokenFileThrows()
         {
             string missing = Path.Combine(dir, "new.xml");
