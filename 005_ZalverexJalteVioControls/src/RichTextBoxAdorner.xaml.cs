@@ -105,10 +105,10 @@ namespace Zalverex.JalteVio.Controls
             set
             {
                 TextRange tr = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
-                // Line breaks are removed, so a multi-line value loads as one line. ASCII encoding
-                // turns any non-ASCII character into '?'. A null value throws.
+                // Line breaks are removed, so a multi-line value loads as one line. A null value
+                // throws.
                 value = value.Replace(Environment.NewLine, "");
-                using (MemoryStream ms = new MemoryStream(Encoding.ASCII.GetBytes(value)))
+                using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(value)))
                 {
                     tr.Load(ms, DataFormats.Text);
                 }
