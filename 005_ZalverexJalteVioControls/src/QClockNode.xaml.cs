@@ -93,6 +93,15 @@ namespace Zalverex.JalteVio.Controls
         public QClockNode(QClockNode prototype)
             : base(prototype)
         {
+            x = this.FindFirstVisualChild<OvalGauge>("clock");
+            OvalScale clockScale = x.Items[0] as OvalScale;
+            hourHand = clockScale.Pointers[0];
+            minuteHand = clockScale.Pointers[1];
+            secondHand = clockScale.Pointers[2];
+            timer = new DispatcherTimer();
+            timer.Interval = TimeSpan.FromSeconds(0.1);
+            timer.Tick += timer_Tick;
+            timer.Start();
             this.Value = prototype.Value;
         }
 
