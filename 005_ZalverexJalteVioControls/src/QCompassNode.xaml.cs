@@ -115,6 +115,10 @@ namespace Zalverex.JalteVio.Controls
         public QCompassNode(QCompassNode prototype)
             : base(prototype)
         {
+            ovalGauge = this.FindFirstVisualChild<OvalGauge>("ovalGauge");
+            FuelScale = ovalGauge.Items[1] as OvalScale;
+            pointer = FuelScale.Pointers[0];
+            FuelScale.QueryLabelValue += FuelScale_QueryLabelValue;
             this.Value = prototype.Value;
         }
 
