@@ -243,6 +243,10 @@ namespace Zalverex.JalteVio.UI
         public void setSliderValue(string value)
         {
             if (string.IsNullOrEmpty(value)) return;
+            // Breaks the loop between the two handlers: the slider handler writes this
+            // text, also a fractional one, and TextChanged calls back here.
+            if(_slider.Value.ToString().Equals(value))
+                return;
             if (value.StartsWith("0"))
             {
                 _txt.Text = ""; return;
@@ -264,11 +268,6 @@ namespace Zalverex.JalteVio.UI
                 }
                 else
                 {
-
-                    // Breaks the loop between the two handlers: the slider handler writes this
-                    // text, and TextChanged calls back here.
-                    if(_slider.Value.ToString().Equals(value))
-                        return;
 
                     // For example, "75" sets the slider to 60 and rewrites the box to "60".
                     if (double.Parse(value) > 60)
