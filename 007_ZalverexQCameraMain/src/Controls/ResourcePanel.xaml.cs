@@ -650,7 +650,10 @@ namespace Zalverex.QCamera.Main.Controls
                     {
                         continue;
                     }
-                    nodeCollection.Add(node);
+                    if (node != null)
+                    {
+                        nodeCollection.Add(node);
+                    }
                 }
                 // Files are added before folders, so folders are listed after all files.
                 String[] folders=Directory.GetDirectories(InitMonitorDirectory);
@@ -824,13 +827,14 @@ namespace Zalverex.QCamera.Main.Controls
 
         void resListBox_TouchDown(object sender, TouchEventArgs e)
         {
-            // Only a touch whose OriginalSource is a ResourceNode opens a folder. Touch never
-            // inserts resources.
-            if (!(e.OriginalSource is ResourceNode))
+            // Only a touch on a ResourceNode's item opens a folder. Touch never inserts
+            // resources.
+            FrameworkElement source = e.OriginalSource as FrameworkElement;
+            if (source == null || !(source.DataContext is ResourceNode))
             {
                 return;
             }
-            ResourceNode node = e.OriginalSource as ResourceNode;
+            ResourceNode node = source.DataContext as ResourceNode;
             if (node.RelNodeType == NodeType.Folder)
             {
                 SwitchDirectory(node.ResourceFile);
