@@ -8,6 +8,7 @@ using Xunit;
 using Zalverex.JalteVio.BLL;
 using Zalverex.JalteVio.Common;
 using Zalverex.QCamera.Main;
+using Zalverex.QCamera.Main.Controls;
 using Zalverex.QCamera.Q100WHelper;
 
 namespace QCamera.Tests
@@ -146,6 +147,15 @@ namespace QCamera.Tests
             NetDeviceDiscovery.ConnectedDeviceModel = (ZalverexDeviceModel)model;
             NetDeviceDiscovery.ConnectedURL = url;
             Assert.Equal("192.0.2.9", NetDeviceDiscovery.ConnectedIP);
+        }
+
+        [Fact]
+        public void CommandWithAConvertedParameterRunsOnceAndItsFailureIsSeen()
+        {
+            var got = new List<int>();
+            var command = new RelayCommand<int>(n => { got.Add(n); if (n == 7) throw new InvalidOperationException(); });
+            Assert.Throws<InvalidOperationException>(() => command.Execute("7"));
+            Assert.Equal(new[] { 7 }, got);
         }
 
         internal static int FreePort()
