@@ -3246,6 +3246,7 @@ namespace Zalverex.QCamera.Main
                 var bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
                 bitmapImage.BeginInit();
                 bitmapImage.UriSource = new System.Uri(file, UriKind.RelativeOrAbsolute);
+                bitmapImage.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                 bitmapImage.EndInit();
                 System.Windows.Clipboard.SetImage(bitmapImage);
             }));
