@@ -108,6 +108,7 @@ namespace Zalverex.JalteVio.Controls
                 BitmapImage bm = new BitmapImage();
                 bm.BeginInit();
                 bm.UriSource = new Uri(s, UriKind.RelativeOrAbsolute);
+                bm.CacheOption = BitmapCacheOption.OnLoad;
                 bm.EndInit();
                 this.QCanvas.BackBrush = null;
                 this.QCanvas.BackgroundImage = bm;
