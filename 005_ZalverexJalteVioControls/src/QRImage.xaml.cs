@@ -131,7 +131,12 @@ namespace Zalverex.JalteVio.Controls
         {
             // The thumbnail loads at once; a bad path throws from the Uri constructor or during
             // decode.
-            this.imgSource.Source = new BitmapImage(new Uri(this._thumbnailPath, UriKind.RelativeOrAbsolute));
+            BitmapImage thumbnail = new BitmapImage();
+            thumbnail.BeginInit();
+            thumbnail.UriSource = new Uri(this._thumbnailPath, UriKind.RelativeOrAbsolute);
+            thumbnail.CacheOption = BitmapCacheOption.OnLoad;
+            thumbnail.EndInit();
+            this.imgSource.Source = thumbnail;
             this.imgSource.ToolTip = this._tooltip;
             // Library items lose only "Add"; folder items keep just "Insert". IniData must run
             // once, after ShowSystemResourceMenu is set.
