@@ -129,6 +129,12 @@ namespace QCamera.Tests
         }
 
         [Fact]
+        public void OcrOfAMissingPictureReportsAnError()
+        {
+            Assert.NotEmpty(Recognise(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png"), "sk1"));
+        }
+
+        [Fact]
         public void PaddleOcrRunnerOutputGivesTheWordWithItsBox()
         {
             string picture = WordPicture();
