@@ -344,7 +344,10 @@ namespace Zalverex.JalteVio.Controls
             {
                 Image img = new Image();
                 BitmapImage bmpImg = new BitmapImage();
-                bmpImg = new BitmapImage(new Uri(dlg.FileName, UriKind.RelativeOrAbsolute));
+                bmpImg.BeginInit();
+                bmpImg.UriSource = new Uri(dlg.FileName, UriKind.RelativeOrAbsolute);
+                bmpImg.CacheOption = BitmapCacheOption.OnLoad;
+                bmpImg.EndInit();
                 img.Source = bmpImg;
                 // Each side is capped on its own at 303 x 232, without keeping the ratio, so a 600
                 // x 100 image is placed at 303 x 100.
