@@ -125,7 +125,12 @@ namespace Zalverex.JalteVio.Controls
                 }
                 else
                 {
-                    _animateImage.Source = new BitmapImage(new Uri(ImageFile, UriKind.RelativeOrAbsolute));
+                    BitmapImage bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.UriSource = new Uri(ImageFile, UriKind.RelativeOrAbsolute);
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.EndInit();
+                    _animateImage.Source = bitmap;
                     _animateImage.Stretch = System.Windows.Media.Stretch.Fill;
                 }
             }
