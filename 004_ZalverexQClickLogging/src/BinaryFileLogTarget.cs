@@ -181,15 +181,17 @@ namespace Zalverex.QClick.Logging
 
 			m_sId = cfg.GetString("parent::*/@id");
 
+			string sDefaultDir = m_sLogDir;
 			m_sLogDir = cfg.GetString("log_directory", m_sLogDir);
-			// Under ASP.NET the configured directory is treated as a virtual path and mapped to a
+			// Under ASP.NET a configured directory is treated as a virtual path and mapped to a
 			// physical one.
-			if (HttpContext.Current != null)
+			if (HttpContext.Current != null && m_sLogDir != sDefaultDir)
 			{
 				m_sLogDir = HttpContext.Current.Server.MapPath(m_sLogDir);
 			}
 			
 			m_sLogFileNameBase = cfg.GetString("log_file_name_base", m_sLogFileNameBase);
+			CreateMutex(m_sLogFileNameBase);
 			
 			string extension = cfg.GetString("log_file_extension", m_sFileExt);
 			// An empty extension keeps the current one instead of producing a lone ".".
