@@ -101,10 +101,10 @@ namespace Zalverex.JalteVio.Controls
                 //限制图片宽高在最大值内
                 if (maxWidth / maxHeight > rx.Width / rx.Height)
                 {
-                    double suiolv = maxHeight / rx.Height;
-                    if (scaleValue > suiolv)
+                    double maxScale = maxHeight / rx.Height;
+                    if (scaleValue > maxScale)
                     {
-                        newWidth = rx.Width * suiolv;
+                        newWidth = rx.Width * maxScale;
                         newHeight = maxHeight;
                     }
                     else
@@ -133,10 +133,10 @@ namespace Zalverex.JalteVio.Controls
                 }
                 else
                 {
-                    double suiolv = maxWidth / rx.Width;
-                    if (scaleValue > suiolv)
+                    double maxScale = maxWidth / rx.Width;
+                    if (scaleValue > maxScale)
                     {
-                        newHeight = rx.Height * suiolv;
+                        newHeight = rx.Height * maxScale;
                         newWidth = maxWidth;
                     }
                     else
