@@ -235,11 +235,11 @@ namespace Zalverex.JalteVio.Controls
             ppoints.Add(PenStroke.StylusPoints[0]);
             ppoints.Add(PenStroke.StylusPoints[PenStroke.StylusPoints.Count - 1]);
             Stroke line = new Stroke(ppoints); 
-            DrawingAttributes dfsd = new DrawingAttributes();
-            dfsd.Height = PenWidth;
-            dfsd.Width = PenWidth;
-            dfsd.Color = PenColor;
-            line.Draw(graphics, dfsd); 
+            DrawingAttributes drawingAttributes = new DrawingAttributes();
+            drawingAttributes.Height = PenWidth;
+            drawingAttributes.Width = PenWidth;
+            drawingAttributes.Color = PenColor;
+            line.Draw(graphics, drawingAttributes); 
 
             Rect bounds = GetBounds();
             Point origin = bounds.Location;
