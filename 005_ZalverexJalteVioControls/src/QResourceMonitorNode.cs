@@ -113,14 +113,13 @@ namespace Zalverex.JalteVio.Controls
             // Integer division happens before the float cast, so megabytes are whole numbers. For
             // example, 1572864000 / 1024 / 1024 gives 1500.
             float AvailablePhysical = (float)(m.AvailablePhysical / 1024 / 1024);
-            // Despite its name, this holds used memory: total minus available, in megabytes.
-            float TotalPhysical = (float)((m.TotalPhysical - m.AvailablePhysical) / 1024 / 1024);
+            float UsedPhysical = (float)((m.TotalPhysical - m.AvailablePhysical) / 1024 / 1024);
             float mLoad = m.MemoryLoad;
-            ramLabel1.Text = string.Format("Free: {0:0}MB\nUsed: {1:0}MB", AvailablePhysical, TotalPhysical);
+            ramLabel1.Text = string.Format("Free: {0:0}MB\nUsed: {1:0}MB", AvailablePhysical, UsedPhysical);
             ramLabel2.Text = string.Format("RAM used: {0:0}%", mLoad);
 
             // Uses the same megabyte unit as MaxValue, which was set in the constructor.
-            ramPointer.Value = TotalPhysical;
+            ramPointer.Value = UsedPhysical;
         }
 
         [DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall)]
