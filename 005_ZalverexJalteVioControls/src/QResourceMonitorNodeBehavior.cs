@@ -22,8 +22,7 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         protected override DiagramNode CreateNode()
         {
-            QResourceMonitorNode thermometerNode = new QResourceMonitorNode();
-            return thermometerNode;
+            return new QResourceMonitorNode();
         }
         #endregion
 

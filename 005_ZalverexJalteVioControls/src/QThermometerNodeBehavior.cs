@@ -22,8 +22,7 @@ namespace Zalverex.JalteVio.Controls
         /// </summary>
         protected override DiagramNode CreateNode()
         {
-            QThermometerNode thermometerNode = new QThermometerNode();
-            return thermometerNode;
+            return new QThermometerNode();
         }
         #endregion
 
