@@ -78,25 +78,25 @@ namespace Zalverex.JalteVio.Controls
         public Color FillColor { 
             get
             {
-                return (Color)GetValue(ValueProperty);
+                return (Color)GetValue(FillColorProperty);
             }
             set
             {
-                SetValue(ValueProperty, value);
+                SetValue(FillColorProperty, value);
             }
         }
 
 
-        public static readonly DependencyProperty ValueProperty =
+        public static readonly DependencyProperty FillColorProperty =
             DependencyProperty.Register("FillColor",
                                         typeof(Color),
                                         typeof(ThicknessControl),
                                         new FrameworkPropertyMetadata(
-                                            new PropertyChangedCallback(OnValuePropertyChanged)
+                                            new PropertyChangedCallback(OnFillColorChanged)
                                             )
                                      );
         //依赖属性改变
-        private static void OnValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        private static void OnFillColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
            
             // A new colour fills the preview and every popup circle, and resets each outline to
