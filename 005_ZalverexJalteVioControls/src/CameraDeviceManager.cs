@@ -987,7 +987,7 @@ namespace Zalverex.JalteVio.Controls
                         DeviceInfo.Resolution resolution = new DeviceInfo.Resolution(
                             vih.BmiHeader.Width,
                             vih.BmiHeader.Height,
-                            10000000 / vih.AvgTimePerFrame);
+                            MyWPFMediaPlayer.Directshow.DirectShowCameraMgr.DSHOW_ONE_SECOND_UNIT / vih.AvgTimePerFrame);
                         resolutionList.Add(resolution);
                         if (vih.BmiHeader.Width > currentMaxResolution || vih.BmiHeader.Height > currentMaxResolution)
                         {
