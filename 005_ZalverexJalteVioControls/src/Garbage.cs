@@ -119,8 +119,6 @@ namespace Zalverex.JalteVio.Controls
             }
             else
             {
-                Rect topResizingRect = new Rect(0, actualHeight - 3, actualWidth, 3);
-                Rect rightResizingRect = new Rect(actualWidth - 3, 0, 3, actualHeight);
                 Point newPoint = window.TranslatePoint(curPoint, this);
                 Cursor = Cursors.Hand;
             }
