@@ -262,7 +262,7 @@ namespace Zalverex.JalteVio.Controls
             // Reapplies the mute flag on every time tick. Because SetNetDeviceMute only stores the
             // value, this is the place where a mute change actually reaches VLC, including during
             // recording.
-            _vlcPlayer.SourceProvider.MediaPlayer.Audio.IsMute = IsRtspMute;//DOIP-410 Task#5871 - 文档27 - 如果教师过程中静音，录制的视频中，静音后的部分有杂音
+            _vlcPlayer.SourceProvider.MediaPlayer.Audio.IsMute = IsRtspMute;//如果教师过程中静音，录制的视频中，静音后的部分有杂音
         }
 
         private void MediaPlayer_VideoOutChanged(object sender, VlcMediaPlayerVideoOutChangedEventArgs e)
