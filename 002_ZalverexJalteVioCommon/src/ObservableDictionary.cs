@@ -199,7 +199,7 @@ namespace Zalverex.JalteVio.Common
             var handler = CollectionChanged;
             if (handler != null)
             {
-                var corr = handler.GetInvocationList().Cast<NotifyCollectionChangedEventHandler>()
+                var dispatcher = handler.GetInvocationList().Cast<NotifyCollectionChangedEventHandler>()
                     .Select(h =>
                         new
                         {
@@ -210,9 +210,9 @@ namespace Zalverex.JalteVio.Common
                     .Select(b => b.d.Dispatcher).FirstOrDefault();
 
 
-                if (corr != null && !corr.CheckAccess())
+                if (dispatcher != null && !dispatcher.CheckAccess())
                 {
-                    corr.Invoke(DispatcherPriority.DataBind,
+                    dispatcher.Invoke(DispatcherPriority.DataBind,
                         new Action(() => OnCollectionChanged(e)));
                     return;
                 }
