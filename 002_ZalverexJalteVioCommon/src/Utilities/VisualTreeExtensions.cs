@@ -17,7 +17,7 @@ namespace Zalverex.JalteVio.Common.Utilities
 					return t;
 				}
 			}
-			return (T)((object)null);
+			return null;
 		}
 
 		public static DependencyObject GetVisualAncestor(this DependencyObject d, Type type)
