@@ -1506,18 +1506,18 @@ namespace Zalverex.QCamera.Main
                 this.doCameraNode.OnMediaPlayerInterrupt += DoCameraNode_OnMediaPlayerInterrupt;
                 string LastNetDeviceIP = SettingService.Get("Config-" + Environment.UserName, "LastNetDeviceIP", "");
                 string lastSavedPassword = SettingService.Get("NetDevice", "LastLoginPassword", "");
-                bool mmtt = false;
+                bool isRtspMute = false;
                 string rtspMute = SettingService.Get("NetDevice", "IsRtspMute", "false");
                 // Only the exact string "true" mutes. Any other value plays audio.
                 if (rtspMute == "true")
                 {
-                    mmtt = true;
+                    isRtspMute = true;
                 }
                 else
                 {
-                    mmtt = false;
+                    isRtspMute = false;
                 }
-                this.doCameraNode.SetNetDeviceMute(mmtt);
+                this.doCameraNode.SetNetDeviceMute(isRtspMute);
                 if (LastNetDeviceIP.Length > 0)
                 {
                     NetDeviceDiscovery.Instance.DispatcherObject = this.Dispatcher;
