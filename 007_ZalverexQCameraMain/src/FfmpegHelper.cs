@@ -171,7 +171,7 @@ namespace Zalverex.QCamera.Main
                 bool isSmallSize = false;
 
                 string args = string.Format("-offset_x {0} -offset_y {1} -video_size {2}x{3}", rc.Left, rc.Top, rc.Width, rc.Height);
-                string cong = "";
+                string scaleFilter = "";
 
                 // Areas of at least 1920x1080 are scaled to width 1920 while keeping the aspect
                 // ratio, with the height forced even for yuv420p; for example, 2560x1440 becomes
@@ -191,7 +191,7 @@ namespace Zalverex.QCamera.Main
 
                     rc.Width = 1920;
 
-                    cong = " -vf scale=" + rc.Width + ":" + rc.Height + " ";
+                    scaleFilter = " -vf scale=" + rc.Width + ":" + rc.Height + " ";
                 }
                 else
                 {
@@ -231,7 +231,7 @@ namespace Zalverex.QCamera.Main
                     // filter; the video-only commands below write the file directly without it.
                     if (isSmallSize)
                     {
-                        cmd += "-f dshow -i audio=\"" + deviceName + "\" -f gdigrab -framerate 24 " + args + " -i desktop -pix_fmt yuv420p -vcodec libx264 -crf " + crf + " -acodec aac -preset " + presetValue + cong + " -f mpegts - | "
+                        cmd += "-f dshow -i audio=\"" + deviceName + "\" -f gdigrab -framerate 24 " + args + " -i desktop -pix_fmt yuv420p -vcodec libx264 -crf " + crf + " -acodec aac -preset " + presetValue + scaleFilter + " -f mpegts - | "
                             + cmd1 + "-f mpegts -i - -vcodec copy -acodec copy -vbsf h264_mp4toannexb " + filePath;
                     }
                     else
