@@ -17,36 +17,36 @@ namespace Zalverex.QCamera.Main.Controls
     {
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
-            WindowInteropHelper obj = new WindowInteropHelper((MainWindow)Application.Current.MainWindow);
-            Graphics graphics = Graphics.FromHwnd(obj.Handle);
+            WindowInteropHelper interopHelper = new WindowInteropHelper((MainWindow)Application.Current.MainWindow);
+            Graphics graphics = Graphics.FromHwnd(interopHelper.Handle);
             // DPI scale relative to the 96 DPI baseline, e.g. 144 DPI gives 1.5.
-            double num = graphics.DpiX / 96.0;
+            double dpiScale = graphics.DpiX / 96.0;
             if (targetType == typeof(GridLength))
             {
                 // The parameter must be a numeric string in the current culture's format or
                 // double.Parse throws.
-                double num2 = double.Parse(parameter.ToString());
-                System.Drawing.Size size = System.Windows.Forms.Screen.FromHandle(obj.Handle).Bounds.Size;
+                double length = double.Parse(parameter.ToString());
+                System.Drawing.Size size = System.Windows.Forms.Screen.FromHandle(interopHelper.Handle).Bounds.Size;
                 double num3 = double.Parse(parameter.ToString());
                 // Smaller screens shrink the value first; any screen of at least 1440x900 keeps it
                 // as is. Example: parameter 60 on 1024x768 at 144 DPI gives 60 * 0.66 / 1.5 =
                 // 26.4.
                 if (size.Width <= 800 || size.Height <= 600)
                 {
-                    num2 *= 0.55f;
+                    length *= 0.55f;
                 }
                 else if (size.Width <= 1024 || size.Height <= 768)
                 {
-                    num2 *= 0.66f;
+                    length *= 0.66f;
                 }
                 else if (size.Width < 1440 || size.Height < 900)
                 {
-                    num2 *= 0.66f;
+                    length *= 0.66f;
                 }
 
                 // Division comes after the screen scaling, so both factors apply to every
                 // GridLength.
-                return new GridLength(num2 / num, GridUnitType.Pixel);
+                return new GridLength(length / dpiScale, GridUnitType.Pixel);
             }
 
             if (targetType == typeof(Thickness))
@@ -54,31 +54,31 @@ namespace Zalverex.QCamera.Main.Controls
                 // Here the parameter must be a boxed Thickness, not a string; no screen-size
                 // scaling is applied, only DPI.
                 Thickness thickness = (Thickness)parameter;
-                thickness.Top = thickness.Top / num;
-                thickness.Left = thickness.Left / num;
-                thickness.Right = thickness.Right / num;
-                thickness.Bottom = thickness.Bottom / num;
+                thickness.Top = thickness.Top / dpiScale;
+                thickness.Left = thickness.Left / dpiScale;
+                thickness.Right = thickness.Right / dpiScale;
+                thickness.Bottom = thickness.Bottom / dpiScale;
                 return thickness;
             }
 
             // Same screen and DPI scaling as the GridLength branch, but returned as a bare double.
             if (targetType == typeof(Double))
             {
-                System.Drawing.Size size = System.Windows.Forms.Screen.FromHandle(obj.Handle).Bounds.Size;
-                double num2 = double.Parse(parameter.ToString());
+                System.Drawing.Size size = System.Windows.Forms.Screen.FromHandle(interopHelper.Handle).Bounds.Size;
+                double length = double.Parse(parameter.ToString());
                 if (size.Width <= 800 || size.Height <= 600)
                 {
-                    num2 *= 0.55f;
+                    length *= 0.55f;
                 }
                 else if (size.Width <= 1024 || size.Height <= 768)
                 {
-                    num2 *= 0.66f;
+                    length *= 0.66f;
                 }
                 else if (size.Width < 1440 || size.Height < 900)
                 {
-                    num2 *= 0.66f;
+                    length *= 0.66f;
                 }
-                return ((double)num2 / num);
+                return ((double)length / dpiScale);
             }
 
 
@@ -86,8 +86,8 @@ namespace Zalverex.QCamera.Main.Controls
             {
                 // Point parameters get DPI scaling only, like Thickness.
                 System.Windows.Point p = (System.Windows.Point)parameter;
-                p.X = p.X / num;
-                p.Y = p.Y / num;
+                p.X = p.X / dpiScale;
+                p.Y = p.Y / dpiScale;
 
                 return p;
             }
