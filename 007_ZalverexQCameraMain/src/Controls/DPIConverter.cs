@@ -27,7 +27,6 @@ namespace Zalverex.QCamera.Main.Controls
                 // double.Parse throws.
                 double length = double.Parse(parameter.ToString());
                 System.Drawing.Size size = System.Windows.Forms.Screen.FromHandle(interopHelper.Handle).Bounds.Size;
-                double num3 = double.Parse(parameter.ToString());
                 // Smaller screens shrink the value first; any screen of at least 1440x900 keeps it
                 // as is. Example: parameter 60 on 1024x768 at 144 DPI gives 60 * 0.66 / 1.5 =
                 // 26.4.
