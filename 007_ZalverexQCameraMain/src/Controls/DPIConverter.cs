@@ -77,7 +77,7 @@ namespace Zalverex.QCamera.Main.Controls
                 {
                     length *= 0.66f;
                 }
-                return ((double)length / dpiScale);
+                return (length / dpiScale);
             }
 
 
