@@ -27,7 +27,7 @@ namespace Zalverex.QCamera.Main
         /// STEP 1
         /// </summary>
         /// <returns></returns>
-        private bool step1()
+        private bool ClaimInstance()
         {
             // Every copy must use this same name for the single-instance check to find the running
             // one.
@@ -60,8 +60,8 @@ namespace Zalverex.QCamera.Main
                 }
             }
 
-            // Marks this process as a second copy, so step2 returns false.
-            createdNew++;
+            // Marks this process as a second copy, so IsFirstInstance returns false.
+            otherInstanceDetections++;
             return true;
         }
 
@@ -69,24 +69,24 @@ namespace Zalverex.QCamera.Main
         /// STEP 2
         /// </summary>
         /// <returns></returns>
-        private bool step2()
+        private bool IsFirstInstance()
         {
-            return createdNew == 0;
+            return otherInstanceDetections == 0;
         }
 
         public bool Check()
         {
             //STEP 1
-            if (!step1()) return false;
+            if (!ClaimInstance()) return false;
 
             //STEP 2)
-            return step2();
+            return IsFirstInstance();
         }
 
 
         private static Mutex mutex;
 
-        private short createdNew;
+        private short otherInstanceDetections;
 
         private static SingleApplicationInstance _instance;
 
