@@ -23,10 +23,6 @@ namespace Zalverex.QCamera.Main
             }
         }
 
-        /// <summary>
-        /// STEP 1
-        /// </summary>
-        /// <returns></returns>
         private bool ClaimInstance()
         {
             // Every copy must use this same name for the single-instance check to find the running
@@ -65,10 +61,6 @@ namespace Zalverex.QCamera.Main
             return true;
         }
 
-        /// <summary>
-        /// STEP 2
-        /// </summary>
-        /// <returns></returns>
         private bool IsFirstInstance()
         {
             return otherInstanceDetections == 0;
@@ -76,10 +68,8 @@ namespace Zalverex.QCamera.Main
 
         public bool Check()
         {
-            //STEP 1
             if (!ClaimInstance()) return false;
 
-            //STEP 2)
             return IsFirstInstance();
         }
 
