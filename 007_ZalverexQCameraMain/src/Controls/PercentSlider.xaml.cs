@@ -77,11 +77,7 @@ namespace Zalverex.QCamera.Main.Controls
             set { base.SetValue(PercentSlider.LabelTitleProperty, value); }
         }
 
-        /// <summary>
-        /// The wrapper is named FormatAutoTip, but the property is registered as FormatToolTip;
-        /// both names refer to the same value.
-        /// </summary>
-        public string FormatAutoTip
+        public string FormatToolTip
         {
             get { return ((string)(base.GetValue(PercentSlider.FormatToolTipProperty))); }
             set { base.SetValue(PercentSlider.FormatToolTipProperty, value); }
