@@ -3740,7 +3740,7 @@ namespace Zalverex.QCamera.Main
             // ShellExecuteEx rejects the struct unless cbSize is its marshalled size.
             info.cbSize = Marshal.SizeOf(info);
             info.lpVerb = "explore";
-            info.nShow = 3;//SW_SHOWMAXIMIZED
+            info.nShow = SW_SHOWMAXIMIZE;
             info.lpFile = folder;
             return ShellExecuteEx(ref info);
         }
