@@ -787,8 +787,7 @@ namespace Zalverex.QCamera.Main
                 return resolution;
             }
 
-            Resolution bestResolution = new Resolution();
-            bestResolution = resolution;
+            Resolution bestResolution = resolution;
             double r1 = Convert.ToDouble(resolution.Width) / Convert.ToDouble(resolution.Height);
             string strRatio = r1.ToString("p");
             List<Resolution> res = CameraDeviceManager.GetInstance().GetAllAvailableResolution(device);
