@@ -15,7 +15,7 @@ namespace Zalverex.QCamera.Main.WindowUI
 
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
 
