@@ -405,7 +405,6 @@ namespace Zalverex.QCamera.Main.Controls
             _canvasTSHelper.Reset();
 
             string outputImage = System.IO.Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".png");
-            string tempFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".png");
             this.Cursor = Cursors.Wait;
 
             string strInputImage = txtInputPicPath.Text;
