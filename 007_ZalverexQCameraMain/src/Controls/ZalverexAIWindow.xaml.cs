@@ -49,7 +49,6 @@ namespace Zalverex.QCamera.Main.Controls
            var json = System.IO.File.ReadAllText("C:\\Users\\devuser\\AppData\\Roaming\\ZalverexBoard\\AI\\cache\\responseai001.txt");
          
 
-            ChatViewModel model = this.DataContext as ChatViewModel;
             //注册状态变更事件
             ResponsesApiResult.OnStatusChanged += ((ChatViewModel)this.DataContext).StatusChangedHandler;
             //注册函数调用事件
