@@ -421,7 +421,7 @@ namespace Zalverex.QCamera.Main
 
         private void LoadDocCamera()
         {
-            CameraDeviceManager hdm = CameraDeviceManager.GetInstance();
+            CameraDeviceManager.GetInstance();
             LogService.Info("CameraDeviceManager中默认设备为：" + CameraDeviceManager.currentDocCamaraName);
             CameraDeviceManager.LogAllCameraDevice();
             // The first name in zalverexCamera that exists as a device becomes the document
