@@ -100,8 +100,6 @@ namespace Zalverex.JalteVio.Controls
             // (106,83) gives a translate of (6,3).
             TranslateTransform moved = new TranslateTransform(curPoint.X - _preLocation.X, curPoint.Y - _preLocation.Y);
 
-            double actualWidth = double.IsNaN(Width) ? ActualWidth : Width;
-            double actualHeight = double.IsNaN(Height) ? ActualHeight : Height;
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 // Dragging happens only once a move without the button pressed has set the Hand
