@@ -46,6 +46,11 @@ namespace Zalverex.JalteVio.Controls
 
         public QClockNode()
         {
+            InitParts();
+        }
+
+        private void InitParts()
+        {
             // The first scale of the "clock" gauge must hold the hour, minute and second hands, as
             // pointers 0, 1 and 2 in that order.
             x = this.FindFirstVisualChild<OvalGauge>("clock");
@@ -93,15 +98,7 @@ namespace Zalverex.JalteVio.Controls
         public QClockNode(QClockNode prototype)
             : base(prototype)
         {
-            x = this.FindFirstVisualChild<OvalGauge>("clock");
-            OvalScale clockScale = x.Items[0] as OvalScale;
-            hourHand = clockScale.Pointers[0];
-            minuteHand = clockScale.Pointers[1];
-            secondHand = clockScale.Pointers[2];
-            timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromSeconds(0.1);
-            timer.Tick += timer_Tick;
-            timer.Start();
+            InitParts();
             this.Value = prototype.Value;
         }
 
