@@ -199,7 +199,6 @@ namespace Zalverex.QCamera.Main
                         // which the panels are enumerated does not matter.
                         if (item is DiagramPanel)
                         {
-                            leftrow = (int)item.GetValue(Grid.RowProperty);
                             item.SetValue(Grid.RowProperty, 0);
                             item.SetValue(Grid.RowSpanProperty, 3);
                             item.SetValue(Grid.ColumnProperty, 0);
