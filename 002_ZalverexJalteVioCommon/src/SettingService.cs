@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace Zalverex.JalteVio.Common
@@ -58,6 +59,29 @@ namespace Zalverex.JalteVio.Common
                     File.WriteAllLines(configFile, lines, Encoding.UTF8);
                 }
             }
+        }
+
+        /// <summary>
+        /// Get for a secret that SetProtected stored: decrypted for the current Windows user
+        /// (DPAPI). A value stored in plain text before is given as it is.
+        /// </summary>
+        public static string GetProtected(string section, string key, string defaultValue)
+        {
+            string value = Get(section, key, defaultValue);
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception)
+            {
+                return value;
+            }
+        }
+
+        /// <summary>Set for a secret, such as a password: stored encrypted for the current Windows user.</summary>
+        public static void SetProtected(string section, string key, string value)
+        {
+            Set(section, key, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)));
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace Zalverex.QCamera.Main
             // Settings are stored per Windows user under a section named "Config-" plus the user
             // name.
             this.username = SettingService.Get("Config-" + Environment.UserName, "YouTubeUserName", string.Empty);
-            this.password = SettingService.Get("Config-" + Environment.UserName, "YouTubePassWord", string.Empty);
+            this.password = SettingService.GetProtected("Config-" + Environment.UserName, "YouTubePassWord", string.Empty);
         }
 
         /// <summary>

@@ -454,7 +454,7 @@ namespace Zalverex.QCamera.Main
         private void InitSiteInfo()
         {
             txtName_YouTube.Text = yb_name = SettingService.Get("Config-" + System.Environment.UserName, "YouTubeUserName", string.Empty);
-            txtPwd_YouTube.Password = yb_pwd = SettingService.Get("Config-" + System.Environment.UserName, "YouTubePassWord", string.Empty);
+            txtPwd_YouTube.Password = yb_pwd = SettingService.GetProtected("Config-" + System.Environment.UserName, "YouTubePassWord", string.Empty);
             facebookToken = SettingService.Get("Config-" + System.Environment.UserName, "FacebookToken", string.Empty);
 
             if (yb_name != string.Empty && yb_pwd != string.Empty)
@@ -542,7 +542,7 @@ namespace Zalverex.QCamera.Main
                 yb_name = txtName_YouTube.Text = string.Empty;
                 yb_pwd = txtPwd_YouTube.Password = string.Empty;
                 SettingService.Set("Config-" + System.Environment.UserName, "YouTubeUserName", yb_name);
-                SettingService.Set("Config-" + System.Environment.UserName, "YouTubePassWord", yb_pwd);
+                SettingService.SetProtected("Config-" + System.Environment.UserName, "YouTubePassWord", yb_pwd);
             }
         }
 
@@ -558,7 +558,7 @@ namespace Zalverex.QCamera.Main
                 chkYoutube.IsChecked = true;
             }
             SettingService.Set("Config-" + System.Environment.UserName, "YouTubeUserName", yb_name);
-            SettingService.Set("Config-" + System.Environment.UserName, "YouTubePassWord", yb_pwd);
+            SettingService.SetProtected("Config-" + System.Environment.UserName, "YouTubePassWord", yb_pwd);
         }
 
         #endregion

@@ -69,7 +69,7 @@ namespace Zalverex.QCamera.Main
             this.txtTitle.Text = this.title = this.fileName = Path.GetFileNameWithoutExtension(info.Name);
             this.SetUploadSite(path);
             this.username = SettingService.Get("Config-" + Environment.UserName, "YouTubeUserName", string.Empty);
-            this.password = SettingService.Get("Config-" + Environment.UserName, "YouTubePassWord", string.Empty);
+            this.password = SettingService.GetProtected("Config-" + Environment.UserName, "YouTubePassWord", string.Empty);
             // Save stays disabled until at least one service checkbox is ticked.
             this.btnSave.IsEnabled = false;
         }
