@@ -52,18 +52,16 @@ namespace Zalverex.JalteVio.Common
                 ? delay
                 : delay < 0 ? -1 : delay;
 
+            // Action is set before the timer starts, as a short delay can run it at once.
+            Action = action;
+            Done = false;
             if (Timer == null)
             {
                 Timer = new Timer(DoExecute, this, delay, interval);
-                Action = action;
-                Done = false;
                 return;
             }
 
             Timer.Change(delay, interval);
-
-            Action = action;
-            Done = false;
         }
 
         /// <summary>
