@@ -63,6 +63,27 @@ namespace QCamera.Tests
             return new WeakReference(r);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void SubscribeClosure(GeneralMessenger messenger, Receiver r)
+        {
+            messenger.Subscribe("msg", new Action<string>(s => r.On(s)));
+        }
+
+        [Fact]
+        public void LambdaCapturingALocalKeepsReceivingAfterCollection()
+        {
+            var messenger = new GeneralMessenger();
+            var r = new Receiver();
+            // Subscribed on another thread, whose stack is gone before the collection.
+            var t = new Thread(() => SubscribeClosure(messenger, r));
+            t.Start();
+            t.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            messenger.Publish("msg", "kept");
+            Assert.Equal("kept", r.Last);
+        }
+
         [Fact]
         public void CollectedSubscriberReceivesNothing()
         {

@@ -3,6 +3,7 @@ namespace Zalverex.JalteVio.Core.Messaging
     using System;
     using System.Collections.Generic;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// 关注者的消息收发器 抽象类
@@ -259,10 +260,12 @@ namespace Zalverex.JalteVio.Core.Messaging
             internal readonly MethodInfo _method;
             internal readonly WeakReference _targetRef;
             internal readonly object[] _parameters;
+            private readonly object _closure;
 
             /// <summary>
             /// Keeps only a weak reference to the target, so subscribing does not keep the
-            /// subscriber alive. Static methods keep a null _targetRef.
+            /// subscriber alive. Static methods keep a null _targetRef. A lambda's closure, which
+            /// only this delegate refers to, is held strongly.
             /// </summary>
             internal WeakAction(Delegate action)
             {
@@ -280,6 +283,8 @@ namespace Zalverex.JalteVio.Core.Messaging
                     else
                     {
                         _targetRef = new WeakReference(target);
+                        if (target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+                            _closure = target;
                     }
 
                     _method = method;

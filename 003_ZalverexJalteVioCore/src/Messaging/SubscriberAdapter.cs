@@ -14,9 +14,8 @@ namespace Zalverex.JalteVio.Core.Messaging
         protected abstract void OnHandleMessage(T message);
         public void Subscribe()
         {
-            // Subscribes to the exact type T. The lambda captures this, so the weak reference
-            // holds the closure, which nothing else keeps alive. It may be collected and silently
-            // stop delivering.
+            // Subscribes to the exact type T. The lambda captures only this, so the subscription
+            // lasts as long as the adapter does.
             messenger.Subscribe<T>(new Action<T>(msg =>
             {
                 Handle(msg);
