@@ -208,8 +208,7 @@ namespace Zalverex.QClick.Logging
                                             "//logging/categories/category[@id='" + 
                                             categories[i] + "']");
 				
-                // The indexer setter inserts rather than replaces, so each configured category is
-                // placed before the existing entry at that slot and later entries shift up.
+                // Replaces the category in slot i; a fifth or later category has no slot and throws.
                 m_cats[i] = (ILogCategory) cat;
 			}
 		}

@@ -70,9 +70,7 @@ namespace Zalverex.QClick.Logging
 		{
 			get{return (ILogCategory) m_items[index];}
 
-			// Insert, not replace: assigning lst[i] = x grows the list by one and moves the old
-			// item to i+1.
-			set{m_items.Insert(index, value);}
+			set{m_items[index] = value;}
 		}
 
 		#endregion

@@ -70,8 +70,7 @@ namespace Zalverex.QClick.Logging
 		{
 			get{return (LogTargetReference) m_items[index];}
 
-			// Insert, not replace: the list grows and the item at index moves to index+1.
-			set{m_items.Insert(index, value);}
+			set{m_items[index] = value;}
 		}
 
 		#endregion

@@ -106,6 +106,20 @@ namespace QCamera.Tests
         }
 
         [Fact]
+        public void AssigningASlotReplacesItsItem()
+        {
+            Log.Configure(ShippedConfig());
+            Log.Configure(ShippedConfig());
+            Assert.Equal(4, Log.Category.Count);
+
+            var targets = new LogTargetCollection();
+            var second = new LogTargetReference();
+            targets.Add(new LogTargetReference());
+            targets[0] = second;
+            Assert.Same(second, Assert.Single(targets));
+        }
+
+        [Fact]
         public void MissingOrBrokenConfigThrowsAndKeepsRunningSetup()
         {
             Log.Configure(ShippedConfig());
