@@ -117,8 +117,15 @@ namespace Zalverex.JalteVio.Controls
             {
                 this.CtrlTitleSplit.TitleVisibility = true;
                 // RelativeOrAbsolute lets a bare file name resolve relative to the current
-                // directory as well as take a full path.
-                this.CtrlTitleSplit.TitleImageSource = new BitmapImage(new Uri(newPath, UriKind.RelativeOrAbsolute));
+                // directory as well as take a full path. The picture is read whole, not taken from
+                // the image cache, so a path shown before shows the new frame and stays unlocked.
+                BitmapImage bitmap = new BitmapImage();
+                bitmap.BeginInit();
+                bitmap.UriSource = new Uri(newPath, UriKind.RelativeOrAbsolute);
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                bitmap.EndInit();
+                this.CtrlTitleSplit.TitleImageSource = bitmap;
             }
         }
         /// <summary>
@@ -146,7 +153,13 @@ namespace Zalverex.JalteVio.Controls
             if (File.Exists(newPath))
             {
                 this.CtrlTitleSplit.SplitVisibility = true;
-                this.CtrlTitleSplit.SplitImageSource = new BitmapImage(new Uri(newPath, UriKind.RelativeOrAbsolute));
+                BitmapImage bitmap = new BitmapImage();
+                bitmap.BeginInit();
+                bitmap.UriSource = new Uri(newPath, UriKind.RelativeOrAbsolute);
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                bitmap.EndInit();
+                this.CtrlTitleSplit.SplitImageSource = bitmap;
             }
         }
 
