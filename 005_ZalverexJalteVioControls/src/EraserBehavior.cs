@@ -65,11 +65,12 @@ namespace Zalverex.JalteVio.Controls
             
             Rect bounds;
             double lt; 
-            // Nodes.Count is read on every pass while the loop removes and adds nodes, so indices
-            // move and newly added pieces can be visited in the same pass.
-            for (int p1 = 0; p1 < Diagram.Nodes.Count; p1++)
+            // The loop walks a copy, as it removes nodes and adds pieces: no node is skipped and
+            // new pieces wait for the next move.
+            DiagramNodeCollection nodes = Diagram.Nodes.Clone();
+            for (int p1 = 0; p1 < nodes.Count; p1++)
             {
-                PenNode pen = Diagram.Nodes[p1] as PenNode;
+                PenNode pen = nodes[p1] as PenNode;
                 if (pen != null && pen.Visible)
                 {
                     left = pen.GetBounds().Left;
