@@ -89,11 +89,11 @@ namespace Zalverex.QCamera.Main.UserControls
         {
         }
 
-        public static void ShowDialog(System.Windows.Window owner)
+        public static void ShowDialog(System.Windows.Window owner, string cryptedPassword)
         {
             QDialog dlg = new QDialog();
             dlg.Name = "";
-            new UCNetDeviceLogin(dlg);
+            new UCNetDeviceLogin(dlg) { Password = cryptedPassword };
             dlg.ShowInTaskbar = false;
             dlg.Owner = owner;
             dlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
