@@ -756,8 +756,11 @@ namespace Zalverex.JalteVio.Controls
         /// <param name="webcamName"></param>
         public void UpdateWebcam(string webcamName)
         {
-            // Disposes the current device before replacing it. This throws if no device is set.
-            _videoElement.VideoCaptureDevice.Dispose();
+            // Disposes the current device, if any, before replacing it.
+            if (_videoElement.VideoCaptureDevice != null)
+            {
+                _videoElement.VideoCaptureDevice.Dispose();
+            }
             _videoElement.VideoCaptureDevice = CameraDeviceManager.GetDeviceByName(webcamName);
             _videoElement.Play();
         }
@@ -840,16 +843,19 @@ namespace Zalverex.JalteVio.Controls
                 // its memory is released first.
                 System.GC.Collect();
                 string snapPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString() + ".png");
-                SaveCaptureIamge(snapPath);
-                BitmapImage bitmap = new BitmapImage();
-                bitmap.BeginInit();
-                bitmap.UriSource = new Uri(@snapPath);
-                // OnLoad reads the whole file into memory, so the temp PNG is not kept locked
-                // after loading. If SaveCaptureIamge failed, the file is missing and loading it
-                // throws here.
-                bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                bitmap.EndInit();
-                _ocrImage.Source = bitmap;
+                // When the frame cannot be saved, SaveCaptureIamge has told the user and the
+                // still frame stays empty.
+                if (SaveCaptureIamge(snapPath))
+                {
+                    BitmapImage bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.UriSource = new Uri(@snapPath);
+                    // OnLoad reads the whole file into memory, so the temp PNG is not kept locked
+                    // after loading.
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.EndInit();
+                    _ocrImage.Source = bitmap;
+                }
             }
             else
             {
