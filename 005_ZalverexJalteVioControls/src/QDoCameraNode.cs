@@ -1024,7 +1024,15 @@ namespace Zalverex.JalteVio.Controls
                 }
                 catch(Exception exp)
                 {
-
+                    // Nothing records: the capture is released and the camera picture runs again.
+                    Zalverex.JalteVio.Common.LogService.Error(exp);
+                    m_preview = null;
+                    m_capture.Dispose();
+                    m_capture = null;
+                    _previewContainer.Visibility = Visibility.Collapsed;
+                    _videoElement.Visibility = Visibility.Visible;
+                    _videoElement.Play();
+                    return;
                 }
             }
             IsRecording = true;
@@ -1033,9 +1041,10 @@ namespace Zalverex.JalteVio.Controls
         public delegate void StopVideoFinished_Del();
         public event StopVideoFinished_Del StopVideoFinishedEvent;
         /// <summary>
-        /// Expects StartVideoMF to have created m_preview and m_capture. An exception from stopping
-        /// the preview is ignored so that stopping the recording and disposal still run.
-        /// StopVideoFinishedEvent fires only after the recording has been finalized.
+        /// Stops what StartVideoMF started; after a failed or device-less start there is no
+        /// preview or capture to stop. An exception from stopping the preview is ignored so that
+        /// stopping the recording and disposal still run. StopVideoFinishedEvent fires only after
+        /// the recording, if any, has been finalized.
         /// </summary>
         public async void StopVideoMF()
         {
@@ -1047,10 +1056,17 @@ namespace Zalverex.JalteVio.Controls
             {
 
             }
-            await m_preview.StopRecordingAsync();
+            if (m_preview != null)
+            {
+                await m_preview.StopRecordingAsync();
+                m_preview = null;
+            }
 
-            m_capture.Dispose();
-            m_capture = null;
+            if (m_capture != null)
+            {
+                m_capture.Dispose();
+                m_capture = null;
+            }
             _previewContainer.Visibility = Visibility.Collapsed;
             _videoElement.Visibility = Visibility.Visible;
             if (StopVideoFinishedEvent != null)
