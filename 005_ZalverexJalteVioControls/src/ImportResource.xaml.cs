@@ -61,8 +61,13 @@ namespace Zalverex.JalteVio.Controls {
             string rootPath = JalteVioCommon.CustomerResourceRootPath;
             string distPath = rootPath + ((CategoryData)(cmbCategory.SelectedItem)).FolderPath;
 
-            // The trimmed name becomes a new folder under the category. An empty name points at
-            // the category folder itself and gets the same warning if that folder exists.
+            // The trimmed name becomes a new folder under the category, so it must be a plain
+            // folder name. An empty name points at the category folder itself and gets the same
+            // warning if that folder exists.
+            if (this.txtPackageName.Text.Trim().IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) {
+                QMessageBox.Show("this package name is invalid", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (Directory.Exists(distPath + "\\" + this.txtPackageName.Text.Trim())) {
                 QMessageBox.Show("this package name has existed", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
