@@ -459,12 +459,12 @@ namespace Zalverex.QCamera.Main
                 {
                     case QPC_CMD.QPC_NET_CMD_ZOOMIN:
                         {
-                            strCmd = string.Format("Net Cmd {0}\\r\\n", (int)QPC_CMD.QPC_NET_CMD_ZOOMIN);
+                            strCmd = string.Format("Net Cmd {0}\r\n", (int)QPC_CMD.QPC_NET_CMD_ZOOMIN);
                         }
                         break;
                     case QPC_CMD.QPC_NET_CMD_ZOOMOUT:
                         {
-                            strCmd = string.Format("Net Cmd {0}\\r\\n", (int)QPC_CMD.QPC_NET_CMD_ZOOMOUT);
+                            strCmd = string.Format("Net Cmd {0}\r\n", (int)QPC_CMD.QPC_NET_CMD_ZOOMOUT);
                         }
                         break;
                     case QPC_CMD.QPC_NET_CMD_IncFocalLength:
@@ -479,13 +479,13 @@ namespace Zalverex.QCamera.Main
                         break;
                     case QPC_CMD.QPC_NET_CMD_AutoFocus:
                         {
-                            strCmd = string.Format("Net Cmd {0}\\r\\n", (int)QPC_CMD.QPC_NET_CMD_AutoFocus);
+                            strCmd = string.Format("Net Cmd {0}\r\n", (int)QPC_CMD.QPC_NET_CMD_AutoFocus);
                         }
                         break;
 
                     case QPC_CMD.QPC_NET_CMD_Mirror:
                         {
-                            strCmd = string.Format("Net Cmd {0}\\r\\n", (int)QPC_CMD.QPC_NET_CMD_Mirror);
+                            strCmd = string.Format("Net Cmd {0}\r\n", (int)QPC_CMD.QPC_NET_CMD_Mirror);
                         }
                         break;
                 }
