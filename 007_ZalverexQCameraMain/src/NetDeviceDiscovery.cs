@@ -203,13 +203,13 @@ namespace Zalverex.QCamera.Main
                             {
                                 addresstmp += "255.";
                             }
-                            else if (Convert.ToByte(ipAddressByte[0]) == 0)
+                            else if (Convert.ToByte(ipAddressByte[0]) == 0 && Convert.ToByte(ipMaskByte[0]) == 255)
                             {
                                 addresstmp += "0.";
                             }
                             else
                             {
-                                addresstmp += (Convert.ToByte(ipAddressByte[0]) & Convert.ToByte(ipMaskByte[0])).ToString();
+                                addresstmp += (Convert.ToByte(ipAddressByte[0]) | (~Convert.ToByte(ipMaskByte[0]) & 0xFF)).ToString();
                                 addresstmp += ".";
                             }
                             //2th
@@ -217,13 +217,13 @@ namespace Zalverex.QCamera.Main
                             {
                                 addresstmp += "255.";
                             }
-                            else if (Convert.ToByte(ipAddressByte[1]) == 0)
+                            else if (Convert.ToByte(ipAddressByte[1]) == 0 && Convert.ToByte(ipMaskByte[1]) == 255)
                             {
                                 addresstmp += "0.";
                             }
                             else
                             {
-                                addresstmp += (Convert.ToByte(ipAddressByte[1]) & Convert.ToByte(ipMaskByte[1])).ToString();
+                                addresstmp += (Convert.ToByte(ipAddressByte[1]) | (~Convert.ToByte(ipMaskByte[1]) & 0xFF)).ToString();
                                 addresstmp += ".";
                             }
                             //3th
@@ -231,13 +231,13 @@ namespace Zalverex.QCamera.Main
                             {
                                 addresstmp += "255.";
                             }
-                            else if (Convert.ToByte(ipAddressByte[2]) == 0)
+                            else if (Convert.ToByte(ipAddressByte[2]) == 0 && Convert.ToByte(ipMaskByte[2]) == 255)
                             {
                                 addresstmp += "0.";
                             }
                             else
                             {
-                                addresstmp += (Convert.ToByte(ipAddressByte[2]) & Convert.ToByte(ipMaskByte[2])).ToString();
+                                addresstmp += (Convert.ToByte(ipAddressByte[2]) | (~Convert.ToByte(ipMaskByte[2]) & 0xFF)).ToString();
                                 addresstmp += ".";
                             }
                             //4th
@@ -245,13 +245,13 @@ namespace Zalverex.QCamera.Main
                             {
                                 addresstmp += "255";
                             }
-                            else if (Convert.ToByte(ipAddressByte[3]) == 0)
+                            else if (Convert.ToByte(ipAddressByte[3]) == 0 && Convert.ToByte(ipMaskByte[3]) == 255)
                             {
                                 addresstmp += "0";
                             }
                             else
                             {
-                                addresstmp += (Convert.ToByte(ipAddressByte[3]) & Convert.ToByte(ipMaskByte[3])).ToString();
+                                addresstmp += (Convert.ToByte(ipAddressByte[3]) | (~Convert.ToByte(ipMaskByte[3]) & 0xFF)).ToString();
                             }
                             broadcastAddresslist.Add(addresstmp);
                         }
