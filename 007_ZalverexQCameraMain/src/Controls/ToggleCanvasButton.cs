@@ -65,10 +65,10 @@ namespace Zalverex.QCamera.Main.Controls
                 {
                     _contentBorderBorder.Child = DataContent;
                 }               
-                // The template image is kept so that OnUnchecked can restore it after OnChecked
-                // swaps it out.
-                origImageSource = _content.Content as Image;
             }
+            // The template image is kept, with or without DataContent, so that OnUnchecked can
+            // restore it after OnChecked swaps it out.
+            origImageSource = _content.Content as Image;
         }
 
       
@@ -289,8 +289,8 @@ namespace Zalverex.QCamera.Main.Controls
             base.OnUnchecked(e);
             if (_content != null)
             {
-                // origImageSource is null when Loaded found no DataContent or PART_Content did not
-                // hold an Image, and then the content is left empty.
+                // origImageSource is null when PART_Content did not hold an Image, and then the
+                // content is left empty.
                 _content.Content = origImageSource;
             }
         }
