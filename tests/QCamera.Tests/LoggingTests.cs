@@ -170,6 +170,15 @@ namespace QCamera.Tests
         }
 
         [Fact]
+        public void XmlConfigGivesTheXPathOfANode()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<c><settings><item /><item /></settings></c>");
+            XmlNode second = doc.SelectNodes("/c/settings/item")[1];
+            Assert.Equal("/c/settings/item[position() = 2]", new XmlConfig(doc).GetXPath(second));
+        }
+
+        [Fact]
         public void XmlConfigMissingFileIsCreatedEmpty_BrokenFileThrows()
         {
             string missing = Path.Combine(dir, "new.xml");

@@ -2014,14 +2014,8 @@ namespace Zalverex.QClick.Logging.Configuration
                     }
                 }
 
-                // Once the start of sTemp has been cut off, n1 refers to the old string. The next
-                // search starts at n1+1 in the shortened text.
-                if ( n1 < sTemp.Length )
-                {
-                    n1 = sTemp.IndexOf( "/", n1 + 1 );
-                }
-                else
-                    n1 = -1;
+                // sTemp now starts at the next step, which ends at its first "/".
+                n1 = sTemp.IndexOf( "/" );
             }
 
             return sTempPath.ToString();
