@@ -164,9 +164,10 @@ namespace Zalverex.JalteVio.Common
                 S.Close();
                 return rootFile;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                // null, never a file name, tells the caller that extraction failed.
+                return null;
             }
         }
 

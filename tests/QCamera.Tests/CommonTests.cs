@@ -67,6 +67,7 @@ namespace QCamera.Tests
 
             Assert.Equal("first", File.ReadAllText(root + "\\out\\src\\a.txt"));
             Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(root + "\\out\\src\\b.bin"));
+            Assert.Null(ZipHelper.UnZipFile(root + "\\missing.qbf", root + "\\out", false));
         }
 
         [Theory]
