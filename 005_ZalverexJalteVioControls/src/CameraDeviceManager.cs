@@ -660,9 +660,8 @@ namespace Zalverex.JalteVio.Controls
 
                 name = name.Replace(":", "_");
                 bind.ReleaseBoundObjects();
-                // Dictionary.Add throws ArgumentException when two audio devices share the same
-                // friendly name.
-                monikerNameDict.Add(d.Name, name);
+                // Of two audio devices with the same friendly name, the later one keeps the entry.
+                monikerNameDict[d.Name] = name;
             }
 
             return monikerNameDict;
@@ -903,13 +902,12 @@ namespace Zalverex.JalteVio.Controls
 
         public static void SetFocus(string name, int value)
         {
-            // Focus and iris are written with the Auto flag. The other properties here use Manual.
-            GetCameraControl(name).Set(CameraControlProperty.Focus, value, CameraControlFlags.Auto);
+            GetCameraControl(name).Set(CameraControlProperty.Focus, value, CameraControlFlags.Manual);
         }
 
         public static void SetIris(string name, int value)
         {
-            GetCameraControl(name).Set(CameraControlProperty.Iris, value, CameraControlFlags.Auto);
+            GetCameraControl(name).Set(CameraControlProperty.Iris, value, CameraControlFlags.Manual);
         }
 
         public static void SetPan(string name, int value)
