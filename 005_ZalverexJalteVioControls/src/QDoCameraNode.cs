@@ -1042,7 +1042,7 @@ namespace Zalverex.JalteVio.Controls
         public event StopVideoFinished_Del StopVideoFinishedEvent;
         /// <summary>
         /// Stops what StartVideoMF started; after a failed or device-less start there is no
-        /// preview or capture to stop. An exception from stopping the preview is ignored so that
+        /// preview to stop, and after a failed one no capture. An exception from stopping the preview is ignored so that
         /// stopping the recording and disposal still run. StopVideoFinishedEvent fires only after
         /// the recording, if any, has been finalized.
         /// </summary>
